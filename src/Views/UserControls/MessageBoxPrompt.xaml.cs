@@ -8,7 +8,7 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using Microsoft.Phone.Controls;
 using System.ComponentModel;
-using Nokia.SpamFilter.DataAccess.Setting;
+using static Nokia.SpamFilter.DataAccess.Setting;
 
 namespace Nokia.SpamFilter.UI.Views.UserControls
 {
