@@ -47,6 +47,12 @@ namespace Nokia.SpamFilter.UI.Resources {
             }
         }
         
+        public static string AdvancedSettingPage_ButtonManuallyUpdate_Content {
+            get {
+                return ResourceManager.GetString("AdvancedSettingPage_ButtonManuallyUpdate_Content", resourceCulture);
+            }
+        }
+        
         public static string AdvancedSettingPage_ButtonUpdate3Party_Content {
             get {
                 return ResourceManager.GetString("AdvancedSettingPage_ButtonUpdate3Party_Content", resourceCulture);
@@ -77,6 +83,12 @@ namespace Nokia.SpamFilter.UI.Resources {
             }
         }
         
+        public static string AdvancedSettingPage_ToggleSwitchAcceptNotification_Notes {
+            get {
+                return ResourceManager.GetString("AdvancedSettingPage_ToggleSwitchAcceptNotification_Notes", resourceCulture);
+            }
+        }
+        
         public static string AdvancedSettingPage_ToggleSwitchAcceptNotification_Warning {
             get {
                 return ResourceManager.GetString("AdvancedSettingPage_ToggleSwitchAcceptNotification_Warning", resourceCulture);
@@ -98,6 +110,12 @@ namespace Nokia.SpamFilter.UI.Resources {
         public static string AdvancedSettingPage_ToggleSwitchLivetile_Header_On {
             get {
                 return ResourceManager.GetString("AdvancedSettingPage_ToggleSwitchLivetile_Header_On", resourceCulture);
+            }
+        }
+        
+        public static string AdvancedSettingPage_ToggleSwitchLivetile_Notes {
+            get {
+                return ResourceManager.GetString("AdvancedSettingPage_ToggleSwitchLivetile_Notes", resourceCulture);
             }
         }
         
@@ -125,6 +143,12 @@ namespace Nokia.SpamFilter.UI.Resources {
             }
         }
         
+        public static string AdvancedSettingPage_ToggleSwitchPrivate_Notes {
+            get {
+                return ResourceManager.GetString("AdvancedSettingPage_ToggleSwitchPrivate_Notes", resourceCulture);
+            }
+        }
+        
         public static string AdvancedSettingPage_ToggleSwitchUpdate3Party_Header {
             get {
                 return ResourceManager.GetString("AdvancedSettingPage_ToggleSwitchUpdate3Party_Header", resourceCulture);
@@ -140,6 +164,24 @@ namespace Nokia.SpamFilter.UI.Resources {
         public static string AdvancedSettingPage_ToggleSwitchUpdate3Party_Header_On {
             get {
                 return ResourceManager.GetString("AdvancedSettingPage_ToggleSwitchUpdate3Party_Header_On", resourceCulture);
+            }
+        }
+        
+        public static string AdvancedSettingPage_ToggleSwitchUpdate3Party_Note1 {
+            get {
+                return ResourceManager.GetString("AdvancedSettingPage_ToggleSwitchUpdate3Party_Note1", resourceCulture);
+            }
+        }
+        
+        public static string AdvancedSettingPage_ToggleSwitchUpdate3Party_Note2 {
+            get {
+                return ResourceManager.GetString("AdvancedSettingPage_ToggleSwitchUpdate3Party_Note2", resourceCulture);
+            }
+        }
+        
+        public static string AdvancedSettingPage_ToggleSwitchUpdate3Party_Notes {
+            get {
+                return ResourceManager.GetString("AdvancedSettingPage_ToggleSwitchUpdate3Party_Notes", resourceCulture);
             }
         }
         
@@ -746,6 +788,18 @@ namespace Nokia.SpamFilter.UI.Resources {
         public static string ResourceLanguage {
             get {
                 return ResourceManager.GetString("ResourceLanguage", resourceCulture);
+            }
+        }
+        
+        public static string SettingAdvanced {
+            get {
+                return ResourceManager.GetString("SettingAdvanced", resourceCulture);
+            }
+        }
+        
+        public static string Settings {
+            get {
+                return ResourceManager.GetString("Settings", resourceCulture);
             }
         }
     }
