@@ -17,7 +17,7 @@ namespace System.Windows
 
         public static MessageBoxResult Show(string messageBoxText, string caption, MessageBoxButton button)
         {
-            var answer = Device.AnswerMessageBox;
+            var answer = PhoneStandIn.Device.AnswerMessageBox;
             if (answer == null) return MessageBoxResult.OK;
             return answer(messageBoxText, caption, button);
         }
