@@ -14,6 +14,11 @@ namespace Nokia.SpamFilter.UI.ViewModels
         /// </summary>
         private SettingsViewModel _settingsViewModel;
 
+        /// <summary>
+        /// MainPageViewModel instance
+        /// </summary>
+        private MainPageViewModel _mainPageViewModel;
+
         // Dispose all the resources in view model locator
         #region IDisposable Members
 
@@ -79,6 +84,22 @@ namespace Nokia.SpamFilter.UI.ViewModels
                 }
 
                 return _settingsViewModel;
+            }
+        }
+
+        /// <summary>
+        /// The main page's view model, created on first access and then shared.
+        /// </summary>
+        public MainPageViewModel MainPageViewModel
+        {
+            get
+            {
+                if (_mainPageViewModel == null)
+                {
+                    _mainPageViewModel = new MainPageViewModel();
+                }
+
+                return _mainPageViewModel;
             }
         }
 

@@ -584,7 +584,7 @@ namespace Nokia.SpamFilter.UI.Views
                         // because it may contain characters such as '+'.
                         if (AppData.IsChinaVariant())
                         {
-                            NavigationService.Navigate(new Uri(string.Format("{0}?{1}={2}&{3}={4}", "/Views/ProfilePage.xaml", "b", Uri.EscapeDataString(info.Number), "FromWhereToProfile", (int)FromWhereToProfile.SettingsPage), UriKind.Relative));
+                            NavigationService.Navigate(new Uri(string.Format("{0}?{1}={2}&{3}={4}", "/Views/ProfilePage.xaml", "b", Uri.EscapeDataString(info.Number), "FromWhereToProfile", (int)SpamFilterConstants.FromWhereToProfile.BlackList), UriKind.Relative));
                         }
                     }
                     else

@@ -308,7 +308,7 @@ namespace Nokia.SpamFilter.UI.Views
                         // Comparison ignores case, and the newest message by DateTime supplies the
                         // status.
                         message = (from m in rawBlockedMessages
-                                   where m.PhoneNumber.Equals(this._phoneNumber, StringComparison.OrdinalIgnoreCase)
+                                   where (string.IsNullOrEmpty(m.PhoneNumber) ? this._phoneNumber == SpamFilterConstants.EmptyPhoneNumber : PhoneNumbersUtils.IsSameNumber(7, m.PhoneNumber, this._phoneNumber))
                                    orderby m.DateTime descending
                                    select m).FirstOrDefault<Message>();
                         if (message != null)

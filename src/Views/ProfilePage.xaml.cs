@@ -278,7 +278,7 @@ namespace Nokia.SpamFilter.UI.Views
                 {
                     // Picks the most recent blocked message from this number, matching
                     // case-insensitively; it stays null when there is none.
-                    this._latestBlockedMessage = blockedMessages.Where(m => m.PhoneNumber.Equals(_paramPhoneNumber,StringComparison.OrdinalIgnoreCase))
+                    this._latestBlockedMessage = blockedMessages.Where(m => string.IsNullOrEmpty(m.PhoneNumber) ? _paramPhoneNumber == SpamFilterConstants.EmptyPhoneNumber : PhoneNumbersUtils.IsSameNumber(7, m.PhoneNumber, _paramPhoneNumber))
                                                                .OrderByDescending(m => m.DateTime).FirstOrDefault();
                 }
                 // The date row appears only when a thread date is found.
