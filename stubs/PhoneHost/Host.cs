@@ -58,15 +58,17 @@ namespace PhoneHost
             var folder = Path.GetFullPath(phoneDir ?? "phone");
             bool newPhone = !Directory.Exists(folder);
             Device.Folder = folder;
-            if (newPhone)
-            {
-                // installed on a new phone: the app's store starts empty
-                IsolatedStorageFile.GetUserStoreForApplication().Remove();
-                IsolatedStorageSettings.ApplicationSettings.Reload();
-            }
+            if (newPhone) InstallApp();
             Environment.CurrentDirectory = AppContext.BaseDirectory;
             Phone.Launch(typeof(Nokia.SpamFilter.UI.App), uri ?? DefaultUri());
             return Flush() + Screen();
+        }
+
+        /// <summary>The app installed on a new phone: its store starts empty.</summary>
+        public static void InstallApp()
+        {
+            IsolatedStorageFile.GetUserStoreForApplication().Remove();
+            IsolatedStorageSettings.ApplicationSettings.Reload();
         }
 
         private static string DefaultUri()
