@@ -46,6 +46,21 @@ namespace SpamFilter.Tests
             return new StorageAccessor().GetAllBlockedMessages().ToArray();
         }
 
+        /// <summary>Prepares as the app does, then reads the new ones as the app does.</summary>
+        private bool Calls()
+        {
+            bool answer = _rpc.PrepareToReadBlockedCall();
+            new StorageAccessor().GetNewAddedBlockedCalls();
+            return answer;
+        }
+
+        private bool Messages()
+        {
+            bool answer = _rpc.PrepareToReadBlockedMessage();
+            new StorageAccessor().GetNewAddedBlockedMessages();
+            return answer;
+        }
+
         [Fact]
         public void BlockListBlocksItsNumbersOnlyWhileTheFilterIsOn()
         {
@@ -56,23 +71,23 @@ namespace SpamFilter.Tests
             Write("calls.txt", "2024-05-01 10:00:00\t" + Blocked, "2024-05-01 10:05:00\t" + Unknown);
             Write("sms.txt", "2024-05-01 10:06:00\t" + Blocked + "\thello");
 
-            Assert.True(_rpc.PrepareToReadBlockedCall());
-            Assert.True(_rpc.PrepareToReadBlockedMessage());
+            Assert.True(Calls());
+            Assert.True(Messages());
             var call = Assert.Single(StoredCalls());
             Assert.Equal(Blocked, call.PhoneNumber);
             Assert.Contains("bl", call.BlockedBy);
             Assert.Equal(new DateTime(2024, 5, 1, 10, 0, 0, DateTimeKind.Local).ToUniversalTime().Ticks.ToString(), call.DateTime);
             Assert.Contains("bl", Assert.Single(StoredMessages()).BlockedBy);
-            Assert.False(_rpc.PrepareToReadBlockedCall()); // nothing new
+            Assert.False(Calls()); // nothing new
 
             _rpc.SetBoolSetting((int)Setting.SettingItem.BlacklistFilter, false);
             Write("calls.txt", "2024-05-01 11:00:00\t" + Blocked);
-            Assert.False(_rpc.PrepareToReadBlockedCall());
+            Assert.False(Calls());
 
             _rpc.SetBoolSetting((int)Setting.SettingItem.BlacklistFilter, true);
             _rpc.NotifyBlacklistWhitelistChanged(true, false, Blocked);
             Write("calls.txt", "2024-05-01 12:00:00\t" + Blocked);
-            Assert.False(_rpc.PrepareToReadBlockedCall());
+            Assert.False(Calls());
             Assert.Single(StoredCalls());
         }
 
@@ -80,11 +95,11 @@ namespace SpamFilter.Tests
         public void WithheldNumbersAreBlockedWhileThatSettingIsOn()
         {
             Write("calls.txt", "2024-05-01 10:00:00\t");
-            Assert.False(_rpc.PrepareToReadBlockedCall());
+            Assert.False(Calls());
 
             _rpc.SetBoolSetting((int)Setting.SettingItem.Private, true);
             Write("calls.txt", "2024-05-01 10:10:00\t");
-            Assert.True(_rpc.PrepareToReadBlockedCall());
+            Assert.True(Calls());
             var call = Assert.Single(StoredCalls());
             Assert.Equal(RpcClient.ByPrivate, call.BlockedBy);
             Assert.Equal(Call.PhoneNumberType.Private, call.Type);
@@ -101,7 +116,7 @@ namespace SpamFilter.Tests
                 "2024-05-01 10:01:00\t" + Trusted + "\tYour prize",
                 "2024-05-01 10:02:00\t" + Unknown + "\tsee you at lunch");
 
-            Assert.True(_rpc.PrepareToReadBlockedMessage());
+            Assert.True(Messages());
             var message = Assert.Single(StoredMessages());
             Assert.Equal(Unknown, message.PhoneNumber);
             Assert.Equal("You won a PRIZE", message.Content);
@@ -111,14 +126,14 @@ namespace SpamFilter.Tests
             // A new keyword counts only once the keyword list is read again.
             Write("keywords.txt", "lunch");
             Write("sms.txt", "2024-05-01 11:00:00\t" + Unknown + "\tlunch?");
-            Assert.False(_rpc.PrepareToReadBlockedMessage());
+            Assert.False(Messages());
             _rpc.StartManully3rdUpdateEngine();
             Write("sms.txt", "2024-05-01 11:01:00\t" + Unknown + "\tlunch!");
-            Assert.True(_rpc.PrepareToReadBlockedMessage());
+            Assert.True(Messages());
 
             _rpc.SetBoolSetting((int)Setting.SettingItem.KeywordsFilter, false);
             Write("sms.txt", "2024-05-01 12:00:00\t" + Unknown + "\tprize");
-            Assert.False(_rpc.PrepareToReadBlockedMessage());
+            Assert.False(Messages());
         }
 
         [Fact]
@@ -133,7 +148,7 @@ namespace SpamFilter.Tests
                 "2024-06-10 23:00:00\t" + Unknown,
                 "2024-06-10 23:30:00\t" + Trusted,
                 "2024-06-11 12:00:00\t" + Unknown);
-            Assert.True(_rpc.PrepareToReadBlockedCall());
+            Assert.True(Calls());
             var call = Assert.Single(StoredCalls());
             Assert.Equal(RpcClient.ByAllowlist, call.BlockedBy);
             Assert.Equal(new DateTime(2024, 6, 10, 23, 0, 0, DateTimeKind.Local).ToUniversalTime().Ticks.ToString(), call.DateTime);
@@ -141,14 +156,14 @@ namespace SpamFilter.Tests
             // Without recurrence the schedule is one window; without schedule the list holds always.
             _rpc.NotifyScheduleChanged(true, true, false, start + ";" + end);
             Write("calls.txt", "2024-06-10 23:00:00\t" + Unknown);
-            Assert.False(_rpc.PrepareToReadBlockedCall());
+            Assert.False(Calls());
             _rpc.NotifyScheduleChanged(true, false, false, start + ";" + end);
             Write("calls.txt", "2024-06-11 12:00:00\t" + Unknown, "2024-06-11 12:01:00\t" + Trusted);
-            Assert.True(_rpc.PrepareToReadBlockedCall());
+            Assert.True(Calls());
             Assert.Equal(2, StoredCalls().Length);
             _rpc.NotifyAllowlistChanged(false, Trusted);
             Write("calls.txt", "2024-06-11 13:00:00\t" + Trusted);
-            Assert.True(_rpc.PrepareToReadBlockedCall());
+            Assert.True(Calls());
         }
 
         [Fact]

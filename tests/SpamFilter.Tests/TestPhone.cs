@@ -10,6 +10,13 @@ namespace SpamFilter.Tests
     /// </summary>
     public sealed class TestPhone : IDisposable
     {
+        /// <summary>Each test run keeps the app's isolated store in a folder of its own.</summary>
+        [System.Runtime.CompilerServices.ModuleInitializer]
+        internal static void OwnStore()
+        {
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(Path.GetTempPath(), "store-" + Guid.NewGuid().ToString("N")));
+        }
+
         public readonly string Folder = Path.Combine(Path.GetTempPath(), "phone-" + Guid.NewGuid().ToString("N"));
         public AppProcess Host;
 

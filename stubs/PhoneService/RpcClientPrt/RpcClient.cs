@@ -124,12 +124,14 @@ namespace Nokia.SpamFilter.RpcClientPrt
                     Type = IsWithheld(line.Item2) ? Call.PhoneNumberType.Private : Call.PhoneNumberType.Normal
                 });
             }
+            var store = new StorageAccessor();
             if (blocked.Count > 0)
             {
-                new StorageAccessor().AddBlockedCalls(blocked);
+                store.AddBlockedCalls(blocked);
                 AddCount("NewBlockedCalls", blocked.Count);
             }
-            return blocked.Count > 0;
+            // new ones recorded, now or earlier, that the app has not read yet
+            return store.IsHasNewBlockedCall();
         }
 
         public bool PrepareToReadBlockedMessage()
@@ -150,12 +152,13 @@ namespace Nokia.SpamFilter.RpcClientPrt
                     Type = IsWithheld(line.Item2) ? Call.PhoneNumberType.Private : Call.PhoneNumberType.Normal
                 });
             }
+            var store = new StorageAccessor();
             if (blocked.Count > 0)
             {
-                new StorageAccessor().AddBlockedMessages(blocked);
+                store.AddBlockedMessages(blocked);
                 AddCount("NewBlockedMessages", blocked.Count);
             }
-            return blocked.Count > 0;
+            return store.IsHasNewBlockedMessage();
         }
 
         public int GetNewBlockedCallCount()
