@@ -133,6 +133,7 @@ namespace Nokia.SpamFilter.UI.ViewModels
                     // newData is sorted newest first and the check is an exact string match, so
                     // each sender keeps only its newest message from this batch.
                     if (phoneNumberList.Any(pn => pn.Equals(phoneNumber))) continue;
+                    if (BlockedThreads.Any(bt => bt.Id == message.Id)) { phoneNumberList.Add(phoneNumber); continue; } // a full load does not clear the new flag
 
                     var contact = AppData.GetContact(phoneNumber);
                     var blockedMessage = new BlockedMessage
@@ -311,6 +312,7 @@ namespace Nokia.SpamFilter.UI.ViewModels
                         {
                             MobileNumber = new PhoneNumber { Number = AppData.GetNumberInPhoneBook(contact, blockedMessage.MobileNumber.Number) },
                             DisplayName = contact.Name,
+                            Id = blockedMessage.Id,
                             BlockedDateTime = blockedMessage.BlockedDateTime,
                             Text = blockedMessage.Text,
                             HasBeenRead = blockedMessage.HasBeenRead,
@@ -323,6 +325,7 @@ namespace Nokia.SpamFilter.UI.ViewModels
                         {
                             MobileNumber = blockedMessage.MobileNumber,
                             DisplayName = number,
+                            Id = blockedMessage.Id,
                             BlockedDateTime = blockedMessage.BlockedDateTime,
                             Text = blockedMessage.Text,
                             HasBeenRead = blockedMessage.HasBeenRead,

@@ -675,9 +675,7 @@ namespace Nokia.SpamFilter.UI.Views
         /// </summary>
         private void UpdateApplicationBar()
         {
-            // A different feature flag is checked here than in BuildApplicationBar, so PinButton
-            // is assumed to be set whenever AppPinToStart is supported.
-            if (SpamFilterFeatureManager.IsFeatureSupported(SpamFilterFeature.AppPinToStart))
+            if (SpamFilterFeatureManager.IsFeatureSupported(SpamFilterFeature.BlockedListPinToStart))
             {
                 ApplicationBarIconButton PinActivity = PinButton;
                 // The pin button is turned off once a tile for this page exists, so the page

@@ -60,7 +60,10 @@ namespace PhoneHost
             Device.Folder = folder;
             if (newPhone) InstallApp();
             Environment.CurrentDirectory = AppContext.BaseDirectory;
-            Phone.Launch(typeof(Nokia.SpamFilter.UI.App), uri ?? DefaultUri());
+            var tile = uri == null ? null : Device.ReadLines("tiles.txt").Select(l => l.Split('\t')).FirstOrDefault(f => f[0] == uri);
+            if (tile != null) _out.Append("* tile tapped: ").Append(uri).Append(" \"").Append(tile[1]).Append('"')
+                .Append(tile.Length > 2 && tile[2].Length > 0 ? " count " + tile[2] : "").Append('\n');
+            Phone.Launch(typeof(Nokia.SpamFilter.UI.App), LaunchUri(uri));
             return Flush() + Screen();
         }
 
@@ -71,11 +74,17 @@ namespace PhoneHost
             IsolatedStorageSettings.ApplicationSettings.Reload();
         }
 
-        private static string DefaultUri()
+        /// <summary>The page the phone opens: the manifest's default page (null), a link of a protocol the manifest
+        /// declares (scheme:rest) as its NavUriFragment on /Protocol, or the uri as given (call history, tiles).</summary>
+        private static string LaunchUri(string uri)
         {
             var manifest = XDocument.Load(Path.Combine(AppContext.BaseDirectory, "WMAppManifest.xml"));
-            var task = manifest.Descendants().First(e => e.Name.LocalName == "DefaultTask");
-            return "/" + (string)task.Attribute("NavigationPage");
+            if (uri == null)
+                return "/" + (string)manifest.Descendants().First(e => e.Name.LocalName == "DefaultTask").Attribute("NavigationPage");
+            int colon = uri.IndexOf(':');
+            var protocol = colon <= 0 ? null : manifest.Descendants()
+                .FirstOrDefault(e => e.Name.LocalName == "Protocol" && (string)e.Attribute("Name") == uri.Substring(0, colon));
+            return protocol == null ? uri : "/Protocol?" + ((string)protocol.Attribute("NavUriFragment")).Replace("%s", Uri.EscapeDataString(uri));
         }
 
         /// <summary>Executes one command line; returns its output and the screen after it.</summary>
@@ -84,6 +93,7 @@ namespace PhoneHost
             var parts = command.Trim().Split(new[] { ' ' }, 2);
             var verb = parts[0];
             var arg = parts.Length > 1 ? parts[1].Trim() : "";
+            if (Phone.IsRunning) Phone.Pump();  // work posted meanwhile (timers) runs before the command
             var said = Do(verb, arg);
             if (said != null) _out.Append(said).Append('\n');
             return Flush() + Screen();
@@ -125,6 +135,12 @@ namespace PhoneHost
                     var words = arg.Split(new[] { ' ' }, 2);
                     var found = Find(words[0]);
                     var box = found == null ? null : found.Element as TextBox;
+                    DateTime time;
+                    if (found != null && found.Element is DateTimePickerBase && DateTime.TryParse(words.Length > 1 ? words[1] : "", out time))
+                    {
+                        Phone.Pick((DateTimePickerBase)found.Element, time);
+                        return null;
+                    }
                     if (box == null) return "no text box: " + words[0];
                     Phone.Type(box, words.Length > 1 ? words[1] : "");
                     return null;
@@ -143,7 +159,7 @@ namespace PhoneHost
                 {
                     var items = OpenMenus().SelectMany(m => m.Items.Cast<object>()).ToList();
                     int n;
-                    var item = items.FirstOrDefault(i => HeaderOf(i) == arg)
+                    var item = items.FirstOrDefault(i => HeaderOf(i) == arg && !IsCollapsed(i))
                                ?? (int.TryParse(arg, out n) && n >= 0 && n < items.Count ? items[n] : null);
                     if (item == null) return "no menu item: " + arg;
                     Phone.Click(item);
@@ -236,7 +252,8 @@ namespace PhoneHost
             if (items.Count > 0)
             {
                 sb.Append("context:");
-                for (int i = 0; i < items.Count; i++) sb.Append(' ').Append(i).Append(' ').Append(HeaderOf(items[i]));
+                for (int i = 0; i < items.Count; i++)
+                    if (!IsCollapsed(items[i])) sb.Append(' ').Append(i).Append(' ').Append(HeaderOf(items[i]));
                 sb.Append('\n');
             }
             return sb.ToString();
@@ -267,6 +284,8 @@ namespace PhoneHost
         }
 
         private static bool IsToggle(UIElement e) { return e is ToggleSwitch || e is CheckBox; }
+
+        private static bool IsCollapsed(object o) { return o is UIElement && ((UIElement)o).Visibility == Visibility.Collapsed; }
 
         /// <summary>Finds a shown element by x:Name, else by its shown text (exactly, in any case, then
         /// a part of it); "text n" picks the n-th (from 0) of several.</summary>
@@ -304,7 +323,7 @@ namespace PhoneHost
         private static void Walk(DependencyObject d, string indent, List<Shown> into, Shown owner, bool print)
         {
             var u = d as UIElement;
-            if (u == null || u.Visibility != Visibility.Visible || d is Image) return;
+            if (u == null || u.Visibility != Visibility.Visible || d is Image && string.IsNullOrEmpty(((Image)d).Name)) return; // a named image is found, not printed
             var fe = d as FrameworkElement;
             var name = fe == null || string.IsNullOrEmpty(fe.Name) ? null : fe.Name;
             var named = name == null ? "" : name + " ";
@@ -353,6 +372,8 @@ namespace PhoneHost
             }
             if (!print) s.Line = null;
             into.Add(s);
+            if (d is ListPicker) // its items, as when opened: a tap on one selects it
+                foreach (var child in Children(d)) Walk(child, indent + "  ", into, null, print);
             if (d is ContentControl)
                 foreach (var child in Children(d)) Walk(child, indent, into, s, false);
         }

@@ -335,9 +335,14 @@ namespace Nokia.SpamFilter.RpcClientPrt
             return values.TryGetValue(key, out value) && bool.TryParse(value, out flag) && flag;
         }
 
+        /// <summary>
+        /// The block-list filter is on until the app turns it off, as the app's first-start
+        /// defaults assume; every other setting is off until the app turns it on.
+        /// </summary>
         private static bool IsOn(Dictionary<string, string> settings, Setting.SettingItem item)
         {
-            return Flag(settings, Setting.SettingsKeyStr[(int)item]);
+            string key = Setting.SettingsKeyStr[(int)item];
+            return item == Setting.SettingItem.BlacklistFilter && !settings.ContainsKey(key) || Flag(settings, key);
         }
 
         private static int Count(string key)

@@ -63,8 +63,8 @@ namespace PhoneStandIn
         }
 
         /// <summary>
-        /// The hardware back key: BackKeyPress and OnBackKeyPress on the page; unless cancelled the frame goes back,
-        /// or on the first page the app closes (Closing).
+        /// The hardware back key: BackKeyPress and OnBackKeyPress on the page; unless cancelled (or the page navigates)
+        /// the frame goes back, or on the first page the app closes (Closing).
         /// </summary>
         public static void Back()
         {
@@ -73,7 +73,8 @@ namespace PhoneStandIn
                 var page = Page;
                 var e = new CancelEventArgs();
                 if (page != null) page.PressBack(e);
-                if (e.Cancel || !IsRunning) return;
+                // a navigation the page started on the back key goes ahead instead of the back
+                if (e.Cancel || !IsRunning || Frame.IsNavigating) return;
                 if (Frame.CanGoBack) Frame.GoBack();
                 else Close(false);
             });
@@ -129,6 +130,28 @@ namespace PhoneStandIn
             });
         }
 
+        /// <summary>
+        /// The app goes to the background for a task's screen (another phone app) and resumes on the same page, as a
+        /// dormant app does: the page is left, Deactivated; the outside work; Activated, the task's result, the page again.
+        /// </summary>
+        internal static void Away(Action outside, Action result)
+        {
+            var service = PhoneApplicationService.Current;
+            Frame.Away(() =>
+            {
+                if (service != null) Application.Guard(service.RaiseDeactivated);
+                outside();
+                if (service != null) Application.Guard(service.RaiseActivated);
+                Application.Guard(result);
+            });
+        }
+
+        /// <summary>A date or time chosen on the picker's own page (its done button sets Value).</summary>
+        public static void Pick(DateTimePickerBase picker, DateTime value)
+        {
+            Run(() => { if (CanHit(picker)) picker.Value = value; });
+        }
+
         /// <summary>Ends the run: queued work is dropped and posts are refused (Application.Terminate, crash, close).</summary>
         internal static void End()
         {
@@ -139,6 +162,10 @@ namespace PhoneStandIn
         private static void Close(bool deactivate)
         {
             var service = PhoneApplicationService.Current;
+            // leaving the app navigates the page away first, as on the phone
+            var page = Page;
+            if (page != null) Application.Guard(() => page.RaiseNavigatedFrom(new System.Windows.Navigation.NavigationEventArgs(null,
+                new Uri("app://external/"), deactivate ? System.Windows.Navigation.NavigationMode.New : System.Windows.Navigation.NavigationMode.Back)));
             if (service != null)
             {
                 if (deactivate) Application.Guard(service.RaiseDeactivated);
