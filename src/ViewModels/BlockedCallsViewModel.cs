@@ -117,6 +117,7 @@ namespace Nokia.SpamFilter.UI.ViewModels
                 // at the top.
                 foreach (Call blockedCallLog in blockedCallLogs.OrderBy(c => c.DateTime))
                 {
+                    if (BlockedCalls.Any(b => b.Id == blockedCallLog.Id)) continue; // a full load does not clear the new flag
                     String number = (String.IsNullOrEmpty(blockedCallLog.PhoneNumber)) ? "private" : blockedCallLog.PhoneNumber;
                     BlockedCall blockedCall = new BlockedCall();
                     blockedCall.Id = blockedCallLog.Id;
