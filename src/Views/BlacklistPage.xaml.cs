@@ -272,9 +272,9 @@ namespace Nokia.SpamFilter.UI.Views
                 selectButton.IconUri = SelectButtonUri;
                 selectButton.IsEnabled = !IsEmptyBlacklist();
 
-                // Outside selection mode, the first menu item is dropped.
+                // Outside selection mode, the first menu item adds numbers from the phone book again.
                 if (ApplicationBar.MenuItems.Count > 0)
-                    ApplicationBar.MenuItems.RemoveAt(0);
+                    (ApplicationBar.MenuItems[0] as ApplicationBarMenuItem).Text = "Allowlist_Removed";
             }
         }
 
