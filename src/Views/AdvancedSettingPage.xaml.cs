@@ -231,6 +231,7 @@ namespace Nokia.SpamFilter.UI.Views
         {
             // Private checks can only be turned on while the blacklist is enabled. Otherwise the
             // switch is turned back off and a reminder is shown.
+            if (_enablePrivate) return;
             if (_enableBlacklist)
             {
                 if (_enablePrivate == true)
