@@ -146,6 +146,15 @@ namespace Nokia.SpamFilter.UI.ViewModels
             }
         }
 
+        // SchedulePage's pickers over ScheduleSection: mode 0 is on a schedule, 1 always; repeat 0 once, 1 daily.
+        public string[] ScheduleModes { get { return new[] { "scheduled", "always" }; } }
+        public string[] RecurrenceOptions { get { return new[] { "once", "daily" }; } }
+        public int ScheduleMode { get { return AppSettings.ScheduleSection.EnableSchedule ? 0 : 1; } set { AppSettings.ScheduleSection.EnableSchedule = value == 0; } }
+        public int ScheduleRecurrence { get { return AppSettings.ScheduleSection.EnableScheduleRecurrence ? 1 : 0; } set { AppSettings.ScheduleSection.EnableScheduleRecurrence = value == 1; } }
+        private static readonly Utils.DateTimeOffsetToTimePickerConvert TimeConvert = new Utils.DateTimeOffsetToTimePickerConvert();
+        public DateTime? ScheduleFrom { get { return (DateTime)TimeConvert.Convert(AppSettings.ScheduleSection.ScheduleStartTime, null, null, null); } set { AppSettings.ScheduleSection.ScheduleStartTime = (DateTimeOffset)TimeConvert.ConvertBack(value, null, null, null); } }
+        public DateTime? ScheduleTo { get { return (DateTime)TimeConvert.Convert(AppSettings.ScheduleSection.ScheduleEndTime, null, null, null); } set { AppSettings.ScheduleSection.ScheduleEndTime = (DateTimeOffset)TimeConvert.ConvertBack(value, null, null, null); } }
+
         /// <summary>
         /// Process the changes of Auto Allow settings.
         /// </summary>

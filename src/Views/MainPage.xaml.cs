@@ -632,6 +632,7 @@ namespace Nokia.SpamFilter.UI.Views
             else
             {
                 LiveTileCheck();
+                settingsViewModel.AppSettings.ScheduleSection.EnableAllowList = true;
             }
         }
 
@@ -640,6 +641,7 @@ namespace Nokia.SpamFilter.UI.Views
             SettingsViewModel settingsViewModel = (Application.Current.Resources["Locator"] as ViewModelLocator).SettingsViewModel;
 
             ToggleSwitchAllowListFilterStatus(false);
+            settingsViewModel.AppSettings.ScheduleSection.EnableAllowList = false;
         }
     }
 }

@@ -79,6 +79,7 @@ namespace Nokia.SpamFilter.UI.Views
         private void SavePhoneNumberTaskCompleted(object sender, TaskEventArgs e)
         {
             _saveContactCompleted = true;
+            BlacklistViewModel.SaveAsContactPhoneNumber = AllowedListViewModel.SaveAsContactPhoneNumber = BlockedCallsViewModel.SaveAsContactPhoneNumber = BlockedThreadsViewModel.SaveAsContactPhoneNumber = _savePhoneNumberTask.PhoneNumber;
         }
         #endregion
 
@@ -277,7 +278,7 @@ namespace Nokia.SpamFilter.UI.Views
                 if (blockedMessages != null)
                 {
                     // Picks the most recent blocked message from this number, matching
-                    // case-insensitively; it stays null when there is none.
+                    // any form of it; it stays null when there is none.
                     this._latestBlockedMessage = blockedMessages.Where(m => string.IsNullOrEmpty(m.PhoneNumber) ? _paramPhoneNumber == SpamFilterConstants.EmptyPhoneNumber : PhoneNumbersUtils.IsSameNumber(7, m.PhoneNumber, _paramPhoneNumber))
                                                                .OrderByDescending(m => m.DateTime).FirstOrDefault();
                 }

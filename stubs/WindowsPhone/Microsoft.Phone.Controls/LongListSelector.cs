@@ -53,6 +53,8 @@ namespace Microsoft.Phone.Controls
 
         public event EventHandler ManipulationStateChanged;
 
+        protected override bool OneContainerPerItem { get { return !_isGroupingEnabled; } }
+
         protected override void RealizeItems()
         {
             if (!_isGroupingEnabled || ItemsSource == null)

@@ -18,6 +18,19 @@ namespace Microsoft.Phone.Controls
         public object FullModeHeader { get; set; }
         public DataTemplate FullModeItemTemplate { get; set; }
 
+        private SelectionChangedEventArgs _deferred;
+
+        /// <summary>Until the picker is loaded (its template applied) a selection is only kept; Loaded raises it.</summary>
+        public ListPicker()
+        {
+            Loaded += (s, e) => { var d = _deferred; _deferred = null; if (d != null) base.OnSelectionChanged(d); };
+        }
+
+        protected override void OnSelectionChanged(SelectionChangedEventArgs e)
+        {
+            if (IsLoaded) base.OnSelectionChanged(e); else _deferred = e;
+        }
+
         protected override void RealizeItems()
         {
             base.RealizeItems();

@@ -34,6 +34,7 @@ namespace Microsoft.Phone.Shell
         public event EventHandler<ClosingEventArgs> Closing;
 
         internal void RaiseLaunching() { var h = Launching; if (h != null) h(this, new LaunchingEventArgs()); }
+        internal void RaiseActivated() { var h = Activated; if (h != null) h(this, new ActivatedEventArgs { IsApplicationInstancePreserved = true }); }
         internal void RaiseDeactivated() { var h = Deactivated; if (h != null) h(this, new DeactivatedEventArgs()); }
         internal void RaiseClosing() { var h = Closing; if (h != null) h(this, new ClosingEventArgs()); }
     }

@@ -1,5 +1,5 @@
-// Stand-in for Microsoft.Phone.Tasks.SavePhoneNumberTask: saves the number into the phone folder's
-// contacts.txt under the name the user would type (NameToSave), then completes on the UI thread.
+// Stand-in for Microsoft.Phone.Tasks.SavePhoneNumberTask: the app goes to the background while the number is saved
+// into the phone folder's contacts.txt under the name the user would type (NameToSave), then resumes and completes.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -19,20 +19,25 @@ namespace Microsoft.Phone.Tasks
 
         public void Show()
         {
-            string name = string.IsNullOrEmpty(NameToSave) ? "Contact " + PhoneNumber : NameToSave;
+            string number = PhoneNumber;
+            string name = string.IsNullOrEmpty(NameToSave) ? "Contact " + number : NameToSave;
             NameToSave = null;
-            var lines = new List<string>(Device.ReadLines("contacts.txt"));
-            // A number saved under an existing name joins that contact.
-            int i = lines.FindIndex(l => l.Split('\t')[0].Trim() == name);
-            if (i >= 0) lines[i] += "\t" + PhoneNumber;
-            else lines.Add(name + "\t" + PhoneNumber);
-            File.WriteAllLines(Device.PathOf("contacts.txt"), lines);
-            Device.Report("contact saved: " + name + " " + PhoneNumber);
-            Deployment.Current.Dispatcher.BeginInvoke(() =>
+            Deployment.Current.Dispatcher.BeginInvoke(() => PhoneStandIn.Phone.Away(() => Save(name, number), () =>
             {
                 var handler = Completed;
                 if (handler != null) handler(this, new TaskEventArgs(TaskResult.OK));
-            });
+            }));
+        }
+
+        private static void Save(string name, string number)
+        {
+            var lines = new List<string>(Device.ReadLines("contacts.txt"));
+            // A number saved under an existing name joins that contact.
+            int i = lines.FindIndex(l => l.Split('\t')[0].Trim() == name);
+            if (i >= 0) lines[i] += "\t" + number;
+            else lines.Add(name + "\t" + number);
+            File.WriteAllLines(Device.PathOf("contacts.txt"), lines);
+            Device.Report("contact saved: " + name + " " + number);
         }
     }
 }

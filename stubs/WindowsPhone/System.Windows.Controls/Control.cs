@@ -141,6 +141,7 @@ namespace System.Windows.Controls
             if (_child != null) RemoveLogicalChild(_child);
             _child = _content as UIElement;
             if (_child == null && _contentTemplate != null) _child = _contentTemplate.LoadContent() as UIElement;
+            else if (_child == null && _content != null) _child = new TextBlock { Text = _content.ToString() };
             if (_child != null) AddLogicalChild(_child);
         }
 

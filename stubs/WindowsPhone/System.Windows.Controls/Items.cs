@@ -1,6 +1,6 @@
 // Stand-in for System.Windows.Controls.ItemsControl and ListBox: each item of Items or ItemsSource is realised
-// at once into a container (its ItemTemplate's content in a ContentPresenter whose DataContext is the item),
-// and all are realised again when the source collection reports a change.
+// at once into a container (its ItemTemplate's content in a ContentPresenter whose DataContext is the item);
+// a source collection's change updates the containers.
 using System.Collections;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -62,8 +62,31 @@ namespace System.Windows.Controls
 
         private void SourceChanged(object sender, NotifyCollectionChangedEventArgs e) { OnItemsChanged(e); }
 
-        /// <summary>Called when the source collection changes; realises all items again.</summary>
-        protected virtual void OnItemsChanged(NotifyCollectionChangedEventArgs e) { RealizeItems(); }
+        /// <summary>
+        /// Called when the source collection changes: one item added or removed changes its own
+        /// container where each item has one; anything else realises all items again.
+        /// </summary>
+        protected virtual void OnItemsChanged(NotifyCollectionChangedEventArgs e)
+        {
+            if (OneContainerPerItem && e.Action == NotifyCollectionChangedAction.Add && e.NewItems.Count == 1
+                && e.NewStartingIndex >= 0 && e.NewStartingIndex <= _containers.Count)
+            {
+                var container = GetContainerForItem(e.NewItems[0], _itemTemplate);
+                _containers.Insert(e.NewStartingIndex, container);
+                AddLogicalChild(container);
+            }
+            else if (OneContainerPerItem && e.Action == NotifyCollectionChangedAction.Remove && e.OldItems.Count == 1
+                && e.OldStartingIndex >= 0 && e.OldStartingIndex < _containers.Count)
+            {
+                var container = _containers[e.OldStartingIndex];
+                _containers.RemoveAt(e.OldStartingIndex);
+                RemoveLogicalChild(container);
+            }
+            else RealizeItems();
+        }
+
+        /// <summary>Whether the containers are one per shown item, in item order.</summary>
+        protected virtual bool OneContainerPerItem { get { return true; } }
 
         /// <summary>Drops the containers and realises one per shown item with ItemTemplate (override to group).</summary>
         protected virtual void RealizeItems()
@@ -141,11 +164,15 @@ namespace System.Windows.Controls
                 _selectedIndex = value;
                 OnPropertyChangedForBinding("SelectedIndex");
                 OnPropertyChangedForBinding("SelectedItem");
-                var h = SelectionChanged;
-                if (h != null)
-                    h(this, new SelectionChangedEventArgs(old == null ? new object[0] : new[] { old },
-                        value < 0 ? new object[0] : new[] { items[value] }) { OriginalSource = this });
+                OnSelectionChanged(new SelectionChangedEventArgs(old == null ? new object[0] : new[] { old },
+                    value < 0 ? new object[0] : new[] { items[value] }) { OriginalSource = this });
             }
+        }
+
+        protected virtual void OnSelectionChanged(SelectionChangedEventArgs e)
+        {
+            var h = SelectionChanged;
+            if (h != null) h(this, e);
         }
 
         public object SelectedItem

@@ -39,6 +39,7 @@ namespace System.Windows.Controls
         public bool CanGoBack { get { return _journal.Count > 0; } }
         public bool CanGoForward { get { return false; } }
         internal IEnumerable<JournalEntry> Journal { get { return _journal.ToList(); } }
+        internal bool IsNavigating { get { return _pending != null; } }
 
         public event NavigatedEventHandler Navigated;
         public event NavigatingCancelEventHandler Navigating;
@@ -71,6 +72,19 @@ namespace System.Windows.Controls
             var entry = _journal[0];
             _journal.RemoveAt(0);
             return entry;
+        }
+
+        /// <summary>
+        /// The user goes to another phone app and comes back to this page, as a dormant app resumes: the page is
+        /// navigated from (to app://external/), whileAway runs, then the page is shown again (NavigationMode.Back).
+        /// </summary>
+        internal void Away(Action whileAway)
+        {
+            var page = Content as Page;
+            var source = CurrentSource;
+            if (page != null) Application.Guard(() => page.RaiseNavigatedFrom(new NavigationEventArgs(null, new Uri("app://external/"), NavigationMode.New)));
+            whileAway();
+            if (page != null && Content == page) Show(page, source, NavigationMode.Back);
         }
 
         private void NavigateNow(Uri source)
