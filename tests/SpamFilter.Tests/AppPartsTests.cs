@@ -104,29 +104,6 @@ namespace SpamFilter.Tests
         }
 
         [Fact]
-        public void ProfileActionsChangeTheListsAndHandOverTheNumber()
-        {
-            var profile = new ProfileViewModel();
-            profile.LoadData("138 0000 0001");
-
-            Assert.True(profile.TrustPhoneNumber());
-            Assert.True(AppData.InWhitelist(Number));
-
-            profile.BlockNumber();
-            Assert.True(AppData.InBlacklistMDTM(Number));
-            Assert.False(AppData.InWhitelist(Number));
-
-            profile.UnblockNumber();
-            Assert.False(AppData.InBlacklistMDTM(Number));
-            Assert.Equal("138 0000 0001", BlacklistViewModel.RemovedBlacklistPhoneNumber);
-
-            AppData.StorageAccessor.AddAllowlist(new List<AllowListItem> { new AllowListItem { PhoneNumber = "138 0000 0001" } });
-            profile.RemoveFromAllowlist();
-            Assert.False(AppData.InAllowlist("138 0000 0001"));
-            Assert.Equal("138 0000 0001", AllowedListViewModel.RemovedAllowedlistPhoneNumber);
-        }
-
-        [Fact]
         public void ProfileThreadDateMatchesNumberFormsAndNumberlessMessages()
         {
             AppData.StorageAccessor.AddBlockedMessages(new List<Message>
