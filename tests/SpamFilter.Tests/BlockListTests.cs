@@ -53,5 +53,23 @@ namespace SpamFilter.Tests
                 Assert.Contains("No numbers in the block list.", phone.Start() + phone.Run("tap ButtonBlacklist"));
             }
         }
+
+        [Fact]
+        public void PickingAContactWhoseNumbersWouldPassTheLimitWarnsAndLeavesItUnpicked()
+        {
+            using (var phone = new TestPhone("contacts.txt", "Bob\t0402222222\t0503333333\nCid\t0404444444\n"))
+            {
+                phone.Start();
+                phone.Run("tap ButtonAccept", "quit");
+                new StorageAccessor().AddBlacklist(Enumerable.Range(0, 999).Select(i => new BlacklistItem { PhoneNumber = "0700" + i.ToString("000000") }).ToList());
+
+                phone.Start();
+                phone.Run("tap ButtonBlacklist", "menu 0", "ok");
+                var picked = phone.Run("tap Bob");
+                Assert.Contains("messagebox: Allowlist_Removed", picked);
+                Assert.Contains("[ ] Bob", picked);
+                Assert.Contains("[x] Cid", phone.Run("tap Cid"));
+            }
+        }
     }
 }
