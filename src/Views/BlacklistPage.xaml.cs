@@ -249,7 +249,7 @@ namespace Nokia.SpamFilter.UI.Views
 
                 ApplicationBarMenuItem item;
 
-                // The menu item is removed outside selection mode, so it is recreated on entry.
+                // The menu item is recreated on entry when it is missing.
                 if (ApplicationBar.MenuItems.Count == 0)
                 {
                     item = new ApplicationBarMenuItem
