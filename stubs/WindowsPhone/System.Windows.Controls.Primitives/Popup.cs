@@ -16,13 +16,7 @@ namespace System.Windows.Controls.Primitives
         public UIElement Child
         {
             get { return _child; }
-            set
-            {
-                if (ReferenceEquals(_child, value)) return;
-                RemoveLogicalChild(_child);
-                _child = value;
-                AddLogicalChild(value);
-            }
+            set { SetLogicalChild(ref _child, value); }
         }
 
         public double HorizontalOffset { get; set; }

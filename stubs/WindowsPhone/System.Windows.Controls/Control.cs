@@ -159,13 +159,7 @@ namespace System.Windows.Controls
         public UIElement Content
         {
             get { return _content; }
-            set
-            {
-                if (ReferenceEquals(_content, value)) return;
-                RemoveLogicalChild(_content);
-                _content = value;
-                AddLogicalChild(value);
-            }
+            set { SetLogicalChild(ref _content, value); }
         }
 
         protected internal override IEnumerable<UIElement> VisualChildren()

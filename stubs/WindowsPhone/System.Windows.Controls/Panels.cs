@@ -114,13 +114,7 @@ namespace System.Windows.Controls
         public UIElement Child
         {
             get { return _child; }
-            set
-            {
-                if (ReferenceEquals(_child, value)) return;
-                RemoveLogicalChild(_child);
-                _child = value;
-                AddLogicalChild(value);
-            }
+            set { SetLogicalChild(ref _child, value); }
         }
 
         public Brush Background { get; set; }

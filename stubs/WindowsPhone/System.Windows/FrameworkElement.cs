@@ -127,6 +127,15 @@ namespace System.Windows
             if (IsLoaded) fe.RaiseLoaded();
         }
 
+        /// <summary>Replaces the single child kept in field: the old one leaves the tree, the new one joins it.</summary>
+        protected internal void SetLogicalChild(ref UIElement field, UIElement value)
+        {
+            if (ReferenceEquals(field, value)) return;
+            RemoveLogicalChild(field);
+            field = value;
+            AddLogicalChild(value);
+        }
+
         protected internal void RemoveLogicalChild(object child)
         {
             var c = child as UIElement;
