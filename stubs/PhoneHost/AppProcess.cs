@@ -22,11 +22,12 @@ namespace PhoneHost
             }
         }
 
+        private readonly Context _context = new Context();  // held: a collectible context no one holds is unloaded
         private readonly object _host;
 
         public AppProcess(TextReader input = null, TextWriter output = null)
         {
-            var type = new Context().LoadFromAssemblyName(new AssemblyName("PhoneHost")).GetType("PhoneHost.Host");
+            var type = _context.LoadFromAssemblyName(new AssemblyName("PhoneHost")).GetType("PhoneHost.Host");
             _host = Activator.CreateInstance(type, input, output);
         }
 
