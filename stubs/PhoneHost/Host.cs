@@ -3,7 +3,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.IO.IsolatedStorage;
 using System.Linq;
 using System.Text;
 using System.Windows;
@@ -55,23 +54,13 @@ namespace PhoneHost
         {
             _current = this;
             Device.AnswerMessageBox = AnswerMessageBox;
-            var folder = Path.GetFullPath(phoneDir ?? "phone");
-            bool newPhone = !Directory.Exists(folder);
-            Device.Folder = folder;
-            if (newPhone) InstallApp();
+            Device.Folder = phoneDir ?? "phone";  // the app's store is in it: a phone where the app never ran has none
             Environment.CurrentDirectory = AppContext.BaseDirectory;
             var tile = uri == null ? null : Device.ReadLines("tiles.txt").Select(l => l.Split('\t')).FirstOrDefault(f => f[0] == uri);
             if (tile != null) _out.Append("* tile tapped: ").Append(uri).Append(" \"").Append(tile[1]).Append('"')
                 .Append(tile.Length > 2 && tile[2].Length > 0 ? " count " + tile[2] : "").Append('\n');
             Phone.Launch(typeof(Nokia.SpamFilter.UI.App), LaunchUri(uri));
             return Flush() + Screen();
-        }
-
-        /// <summary>The app installed on a new phone: its store starts empty.</summary>
-        public static void InstallApp()
-        {
-            IsolatedStorageFile.GetUserStoreForApplication().Remove();
-            IsolatedStorageSettings.ApplicationSettings.Reload();
         }
 
         /// <summary>The page the phone opens: the manifest's default page (null), a link of a protocol the manifest

@@ -1,23 +1,29 @@
 using System;
 using System.Collections.Generic;
-using System.IO.IsolatedStorage;
+using System.IO;
 using System.Linq;
 using Nokia.SpamFilter.DataAccess;
+using PhoneStandIn;
 using Xunit;
 
-// The app and its data layer keep static state and share one isolated store: no test runs in parallel.
+// The app, its data layer and the phone stand-in keep static state: no test runs in parallel.
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace SpamFilter.Tests
 {
-    public class DataAccessTests
+    public class DataAccessTests : IDisposable
     {
         private readonly StorageAccessor _storage = new StorageAccessor();
 
         public DataAccessTests()
         {
-            IsolatedStorageFile.GetUserStoreForApplication().Remove();
+            Device.Folder = Path.Combine(Path.GetTempPath(), "phone-" + Guid.NewGuid().ToString("N"));
             StorageAccessor.HasUnreadMsg = false;
+        }
+
+        public void Dispose()
+        {
+            Directory.Delete(Device.Folder, true);
         }
 
         [Fact]

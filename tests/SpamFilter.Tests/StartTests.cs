@@ -29,6 +29,25 @@ namespace SpamFilter.Tests
         }
 
         [Fact]
+        public void EachPhoneFolderKeepsItsOwnStoreAndAFolderMadeBeforehandIsANewPhone()
+        {
+            using (var first = new TestPhone("contacts.txt", "Anna\t0401234567\n"))
+            using (var second = new TestPhone("contacts.txt", "Anna\t0401234567\n"))
+            {
+                first.Start();
+                Assert.Contains("1/1000 numbers", first.Run("tap ButtonAccept", "tap ButtonBlacklist", "menu 0", "tap Anna", "appbar 0"));
+                first.Run("quit");
+
+                Assert.Contains("== PrivacyPage", second.Start());
+                Assert.Contains("No numbers in the block list.", second.Run("tap ButtonAccept", "tap ButtonBlacklist"));
+                second.Run("quit");
+
+                Assert.Contains("== MainPage", first.Start());
+                Assert.Contains("[Anna | 0401234567]", first.Run("tap ButtonBlacklist"));
+            }
+        }
+
+        [Fact]
         public void CancellingThePrivacyPageEndsTheApp()
         {
             using (var phone = new TestPhone())

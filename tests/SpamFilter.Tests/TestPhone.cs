@@ -5,27 +5,19 @@ using PhoneHost;
 namespace SpamFilter.Tests
 {
     /// <summary>
-    /// A new phone folder holding the given files, with the app newly installed (its store empty),
+    /// A new phone folder holding the given files, where the app never ran (it keeps the app's store),
     /// and the host that starts the app on it as the start command does, each start a new process.
     /// </summary>
     public sealed class TestPhone : IDisposable
     {
-        /// <summary>Each test run keeps the app's isolated store in a folder of its own.</summary>
-        [System.Runtime.CompilerServices.ModuleInitializer]
-        internal static void OwnStore()
-        {
-            Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(Path.GetTempPath(), "store-" + Guid.NewGuid().ToString("N")));
-        }
-
         public readonly string Folder = Path.Combine(Path.GetTempPath(), "phone-" + Guid.NewGuid().ToString("N"));
         public AppProcess Host;
 
         /// <summary>files: name, content pairs.</summary>
         public TestPhone(params string[] files)
         {
-            Directory.CreateDirectory(Folder);
+            PhoneStandIn.Device.Folder = Folder;  // the tests' own reads of the app's store look at this phone's
             for (int i = 0; i + 1 < files.Length; i += 2) File.WriteAllText(Path.Combine(Folder, files[i]), files[i + 1]);
-            System.IO.IsolatedStorage.IsolatedStorageFile.GetUserStoreForApplication().Remove();
         }
 
         /// <summary>Starts the app (again) and returns the first screen.</summary>
