@@ -52,6 +52,11 @@ namespace Nokia.SpamFilter.UI.ViewModels
         public void LoadData(string number)
         {
             PhoneNumber = new PhoneNumber { Number = number };
+            if (SpamFilterFeatureManager.IsFeatureSupported(SpamFilterFeature.CallerLocation))
+            {
+                PhoneNumber.Location = AppData.GetLocation(number);
+            }
+            NotifyPropertyChanged("PhoneNumber");
             Contact contact = AppData.PhoneBookContacts == null ? null : AppData.GetContact(number);
             if (contact != null)
             {
