@@ -64,5 +64,27 @@ namespace SpamFilter.Tests
                 Assert.Equal("", phone.Read("service/allowlist.txt").Trim());
             }
         }
+
+        [Fact]
+        public void ProfileFromEachListShowsTheNumbersRegionAndOperator()
+        {
+            string time = DateTime.Now.AddMinutes(-5).ToString("yyyy-MM-dd HH:mm:ss");
+            using (var phone = new TestPhone("contacts.txt", "Alice\t0401111111\n", "phone.txt", "ChinaVariant=true\n", "prefixes.txt", "050\tEspoo\tDNA\n"))
+            {
+                phone.Start();
+                phone.Run("tap ButtonAccept", "quit");
+                phone.Start("/Views/MainPage.xaml?BlockUnblockCallNumber=0502222222");
+                phone.Run("tap OK");
+                File.WriteAllText(Path.Combine(phone.Folder, "calls.txt"), time + "\t0502222222\n");
+                File.WriteAllText(Path.Combine(phone.Folder, "sms.txt"), time + "\t0502222222\thi\n");
+                phone.Start();
+
+                Assert.Contains("Location\nEspoo DNA\n", phone.Run("tap ViewBlockedCall", "tap 0502222222"));
+                Assert.Contains("Location\nEspoo DNA\n", phone.Run("back", "back", "tap ButtonBlacklist", "tap 0502222222"));
+                Assert.Contains("Location\nEspoo DNA\n", phone.Run("back", "back", "tap ViewBlockedSMS", "tap 0502222222", "tap ApplicationTitle"));
+                // A number with no known prefix shows the no-result text.
+                Assert.Contains("Location\nNo result\n", phone.Run("back", "back", "back", "tap ButtonAllowNumberlist", "appbar 0", "tap Alice", "appbar 0", "tap Alice"));
+            }
+        }
     }
 }
