@@ -123,6 +123,7 @@ namespace Nokia.SpamFilter.UI.ViewModels
             if (newData != null)
             {
                 var phoneNumberList = new List<string>();
+                var index = 0; // the batch keeps its newest-first order at the top of the list
                 foreach (
                     var message in newData.OrderByDescending(m => { return m.DateTime; }))
                 {
@@ -183,12 +184,12 @@ namespace Nokia.SpamFilter.UI.ViewModels
                     // sender across batches.
                     if (duplicationBlockedMessage != null)
                     {
-                        BlockedThreads.Insert(0, blockedMessage);
+                        BlockedThreads.Insert(index++, blockedMessage);
                         BlockedThreads.Remove(duplicationBlockedMessage);
                     }
                     else
                     {
-                        BlockedThreads.Insert(0, blockedMessage);
+                        BlockedThreads.Insert(index++, blockedMessage);
                     }
                     phoneNumberList.Add(phoneNumber);
                 }

@@ -124,6 +124,22 @@ namespace SpamFilter.Tests
         }
 
         [Fact]
+        public void MessagesBlockedWhileAThreadIsOpenComeInNewestFirst()
+        {
+            using (var phone = NewPhone())
+            {
+                phone.Start();
+                phone.Run("tap ButtonAccept", "tap ViewBlockedSMS", "tap 0502222222");
+                File.AppendAllText(Path.Combine(phone.Folder, "sms.txt"),
+                    "2024-05-06 10:05:00\t0401111111\tann again\n2024-05-06 10:06:00\t0704444444\tprize draw\n");
+                var threads = phone.Run("back");
+                Assert.Contains("#0 [0704444444 | prize draw", threads);
+                Assert.Contains("#1 [Ann | ann again", threads);
+                Assert.Contains("#2 [0502222222 | cheap prize offer", threads);
+            }
+        }
+
+        [Fact]
         public void MergingNewMessagesAfterAFullLoadShowsEachMessageOnce()
         {
             Device.Folder = Path.Combine(Path.GetTempPath(), "phone-" + Guid.NewGuid().ToString("N"));
