@@ -160,10 +160,13 @@ namespace Nokia.SpamFilter.UI.ViewModels
 
                     // The list is ordered newest first, so index 0 is the thread's newest message.
                     // When it goes, the next one is published as ReplacedMessage. If none are
-                    // left, ReplacedMessage keeps whatever value it had.
+                    // left, ReplacedMessage keeps whatever value it had. DeletedMessage stays the
+                    // message the thread's row shows, the first one deleted since the last return:
+                    // it is set only while no replacement is pending.
                     if (index == 0)
                     {
-                        BlockedThreadsViewModel.DeletedMessage = blockedMessage;
+                        if (null == BlockedThreadsViewModel.ReplacedMessage)
+                            BlockedThreadsViewModel.DeletedMessage = blockedMessage;
                         if (this.BlockedMessages.Count > 0)
                         {
                             BlockedThreadsViewModel.ReplacedMessage = this.BlockedMessages.ElementAt(0);

@@ -140,6 +140,19 @@ namespace SpamFilter.Tests
         }
 
         [Fact]
+        public void DeletingTheTwoNewestMessagesShowsTheThirdOnTheThreadRow()
+        {
+            using (var phone = NewPhone())
+            {
+                File.AppendAllText(Path.Combine(phone.Folder, "sms.txt"), "2024-05-06 10:00:00\t0401111111\tthird from ann\n");
+                phone.Start();
+                phone.Run("tap ButtonAccept", "tap ViewBlockedSMS", "tap Ann", "back", "tap Ann");
+                phone.Run("hold third from ann", "item 0", "hold second from ann", "item 0");
+                Assert.Contains("#0 [Ann | first from ann", phone.Run("back"));
+            }
+        }
+
+        [Fact]
         public void MergingNewMessagesAfterAFullLoadShowsEachMessageOnce()
         {
             Device.Folder = Path.Combine(Path.GetTempPath(), "phone-" + Guid.NewGuid().ToString("N"));
