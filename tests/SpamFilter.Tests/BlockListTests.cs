@@ -71,5 +71,19 @@ namespace SpamFilter.Tests
                 Assert.Contains("[x] Cid", phone.Run("tap Cid"));
             }
         }
+
+        [Fact]
+        public void OpeningTheAddressBookAgainListsTheContactsAndBlocksTheTickedOnes()
+        {
+            using (var phone = new TestPhone("contacts.txt", "Anna\t0401111111\nBob\t0402222222\n"))
+            {
+                phone.Start();
+                phone.Run("tap ButtonAccept", "tap ButtonBlacklist", "menu 0", "tap Anna", "appbar 0", "menu 0", "tap Bob", "back");
+                Assert.Contains("[ ] Bob", phone.Run("menu 0"));
+                var list = phone.Run("tap Bob", "appbar 0");
+                Assert.Contains("[Bob | 0402222222]", list);
+                Assert.Contains("2/1000 numbers", list);
+            }
+        }
     }
 }

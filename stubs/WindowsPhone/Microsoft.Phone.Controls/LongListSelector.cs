@@ -1,5 +1,6 @@
 // Stand-in for Microsoft.Phone.Controls.LongListSelector (Microsoft.Phone.dll): a list whose items, or with
 // grouping its groups' headers and items, are realised through their templates; no scrolling or jump list runs.
+// While not loaded (off a shown page) it draws nothing; once loaded it draws its current items.
 using System;
 using System.Collections;
 using System.Globalization;
@@ -24,6 +25,8 @@ namespace Microsoft.Phone.Controls
         private bool _isGroupingEnabled;
         private bool _hideEmptyGroups;
         private DataTemplate _groupHeaderTemplate;
+
+        public LongListSelector() { Loaded += (s, e) => RealizeItems(); }
 
         /// <summary>With grouping, ItemsSource holds groups (each an enumerable of items) shown under GroupHeaderTemplate.</summary>
         public bool IsGroupingEnabled
@@ -57,6 +60,11 @@ namespace Microsoft.Phone.Controls
 
         protected override void RealizeItems()
         {
+            if (!IsLoaded)
+            {
+                ClearContainers();
+                return;
+            }
             if (!_isGroupingEnabled || ItemsSource == null)
             {
                 base.RealizeItems();
