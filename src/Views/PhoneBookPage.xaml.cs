@@ -428,10 +428,7 @@ namespace Nokia.SpamFilter.UI.Views
                     return;
                 }
             }
-            else
-            {
-                AddNumbers();
-            }
+            AddNumbers();
         }
 
         /// <summary>

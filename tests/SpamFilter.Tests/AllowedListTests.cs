@@ -67,5 +67,19 @@ namespace SpamFilter.Tests
                 Assert.Equal(false, new StorageAccessor().GetAllSettings()[Setting.SettingsKeyStr[(int)Setting.SettingItem.EnableAutoAllow]]);
             }
         }
+
+        [Fact]
+        public void SelectAllThenAddAddsEveryNumberNotOnTheBlockList()
+        {
+            using (var phone = new TestPhone("contacts.txt", "Anna\t0401111111\nBob\t0402222222\t0404444444\n"))
+            {
+                new StorageAccessor().AddBlacklist(new[] { new BlacklistItem { PhoneNumber = "0404444444" } });
+                phone.Start();
+                var list = phone.Run("tap ButtonAccept", "tap ButtonAllowNumberlist", "appbar 0", "menu 0", "appbar 0");
+                Assert.Contains("[Anna | 0401111111]", list);
+                Assert.Contains("[Bob | 0402222222]", list);
+                Assert.DoesNotContain("0404444444", phone.Read("service/allowlist.txt"));
+            }
+        }
     }
 }
