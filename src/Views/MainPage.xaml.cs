@@ -99,6 +99,11 @@ namespace Nokia.SpamFilter.UI.Views
                 ToggleSwitchBlacklistFilterStatus(_enableBlacklistFilter);
             }
 
+            if (allSettings.ContainsKey(Setting.SettingsKeyStr[(int) Setting.SettingItem.Private]))
+            {
+                _enablePrivateFilter = (bool) allSettings[Setting.SettingsKeyStr[(int) Setting.SettingItem.Private]];
+            }
+
             // When a caller number is present, the page forwards to the add-from-history page and
             // skips the rest of its setup. That includes base.OnNavigatedTo and the privacy check.
             if (!string.IsNullOrEmpty(_callerPhoneNumber))
@@ -431,6 +436,7 @@ namespace Nokia.SpamFilter.UI.Views
             bool isResult = AppData.RpcClient.SetBoolSetting((int)Setting.SettingItem.Private, true);
             if (isResult)
             {
+                _enablePrivateFilter = true;
                 AppData.StorageAccessor.SetSettingValue(new Setting
                 {
                     SettingName = Setting.SettingItem.Private,

@@ -56,6 +56,20 @@ namespace SpamFilter.Tests
         }
 
         [Fact]
+        public void PrivateBlockingStaysOnAfterAMainPageSwitchAndARestart()
+        {
+            using (var phone = new TestPhone())
+            {
+                phone.Start();
+                phone.Run("tap ButtonAccept", "tap ButtonAdvanced", "check ToggleSwitchPrivate", "back", "check ToggleSwitchKeywordsFilter");
+                Assert.Contains("ToggleSwitchPrivate On: on", phone.Run("tap ButtonAdvanced"));
+                phone.Run("quit");
+                phone.Start();
+                Assert.Contains("ToggleSwitchPrivate On: on", phone.Run("tap ButtonAdvanced"));
+            }
+        }
+
+        [Fact]
         public void ManualUpdateTakesKeywordsAndBackWithExitAppSavesAndEnds()
         {
             using (var phone = new TestPhone("keywords.txt", "casino\n"))
