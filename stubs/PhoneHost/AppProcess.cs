@@ -23,10 +23,12 @@ namespace PhoneHost
         }
 
         private readonly object _host;
+        // held, or the collected context unloads and the app's later loads fail
+        private readonly Context _context = new Context();
 
         public AppProcess(TextReader input = null, TextWriter output = null)
         {
-            var type = new Context().LoadFromAssemblyName(new AssemblyName("PhoneHost")).GetType("PhoneHost.Host");
+            var type = _context.LoadFromAssemblyName(new AssemblyName("PhoneHost")).GetType("PhoneHost.Host");
             _host = Activator.CreateInstance(type, input, output);
         }
 
