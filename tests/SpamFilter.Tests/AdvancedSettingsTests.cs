@@ -1,4 +1,5 @@
 using System.IO;
+using System.Linq;
 using Nokia.SpamFilter.DataAccess;
 using Nokia.SpamFilter.UI;
 using Xunit;
@@ -66,6 +67,27 @@ namespace SpamFilter.Tests
                 phone.Run("quit");
                 phone.Start();
                 Assert.Contains("ToggleSwitchPrivate On: on", phone.Run("tap ButtonAdvanced"));
+            }
+        }
+
+        [Fact]
+        public void NotificationSettingToastsNewBlockedCallsAndSmsWithTheirLinks()
+        {
+            using (var phone = new TestPhone())
+            {
+                phone.Start();
+                phone.Run("tap ButtonAccept", "tap ButtonAdvanced", "check ToggleSwitchPrivate");
+                File.WriteAllText(Path.Combine(phone.Folder, "calls.txt"), "2026-01-01 10:00:00\t\n");
+                Assert.DoesNotContain("toast", phone.Run("back"));
+                phone.Run("tap ButtonAdvanced", "check ToggleSwitchAcceptNotification");
+
+                File.AppendAllText(Path.Combine(phone.Folder, "calls.txt"), "2026-01-01 11:00:00\t\n");
+                File.WriteAllText(Path.Combine(phone.Folder, "sms.txt"), "2026-01-01 11:00:00\t\thi\n");
+                var shown = phone.Run("back");
+                Assert.Contains("* toast: Blocked calls 1 new -> nokiaspamfilter:BlockedCall", shown);
+                Assert.Contains("* toast: Blocked SMS 1 new -> nokiaspamfilter:BlockedMessage", shown);
+                phone.Run("quit");
+                Assert.Contains("== BlockedThreadsPage", phone.Start(phone.Read("toasts.txt").Trim().Split('\t').Last()));
             }
         }
 

@@ -1,11 +1,13 @@
 // Stand-in for the phone's call and SMS filtering service (RpcClientPrt.RpcClient): keeps the app's rules in the
-// phone folder, filters the calls and SMS the phone folder holds and records the blocked ones in the app's store.
+// phone folder, filters the calls and SMS the phone folder holds and records the blocked ones in the app's store;
+// new blocked ones raise a toast when the app has turned that setting on.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
 using Nokia.SpamFilter.DataAccess;
+using Nokia.SpamFilter.Win32Prt;
 using PhoneStandIn;
 
 namespace Nokia.SpamFilter.RpcClientPrt
@@ -129,6 +131,7 @@ namespace Nokia.SpamFilter.RpcClientPrt
             {
                 store.AddBlockedCalls(blocked);
                 AddCount("NewBlockedCalls", blocked.Count);
+                ShowNewBlocked("Blocked calls", blocked.Count, "nokiaspamfilter:BlockedCall");
             }
             // new ones recorded, now or earlier, that the app has not read yet
             return store.IsHasNewBlockedCall();
@@ -157,6 +160,7 @@ namespace Nokia.SpamFilter.RpcClientPrt
             {
                 store.AddBlockedMessages(blocked);
                 AddCount("NewBlockedMessages", blocked.Count);
+                ShowNewBlocked("Blocked SMS", blocked.Count, "nokiaspamfilter:BlockedMessage");
             }
             return store.IsHasNewBlockedMessage();
         }
@@ -183,6 +187,16 @@ namespace Nokia.SpamFilter.RpcClientPrt
         {
             Check();
             SetCount("NewBlockedMessages", 0);
+        }
+
+        /// <summary>
+        /// New blocked items as the app's settings at the service ask: a toast linking to their list.
+        /// </summary>
+        private static void ShowNewBlocked(string title, int count, string link)
+        {
+            var settings = ReadValues(Settings);
+            if (IsOn(settings, Setting.SettingItem.NotifyOnIncomingMsg))
+                CWin32Prt.ShowToast(Guid.Empty, title, count + " new", link);
         }
 
         /// <summary>Why the rules block a call (text null) or an SMS, or null when it passes.</summary>
