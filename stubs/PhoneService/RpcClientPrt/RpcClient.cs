@@ -1,11 +1,12 @@
 // Stand-in for the phone's call and SMS filtering service (RpcClientPrt.RpcClient): keeps the app's rules in the
 // phone folder, filters the calls and SMS the phone folder holds and records the blocked ones in the app's store;
-// new blocked ones raise a toast when the app has turned that setting on.
+// new blocked ones raise a toast and the main tile's count when the app has turned those settings on.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using Microsoft.Phone.Shell;
 using Nokia.SpamFilter.DataAccess;
 using Nokia.SpamFilter.Win32Prt;
 using PhoneStandIn;
@@ -190,13 +191,18 @@ namespace Nokia.SpamFilter.RpcClientPrt
         }
 
         /// <summary>
-        /// New blocked items as the app's settings at the service ask: a toast linking to their list.
+        /// New blocked items as the app's settings at the service ask: a toast linking to their list, and the
+        /// main tile's count updated (new blocked calls plus messages, at most 99, as the app creates it).
         /// </summary>
         private static void ShowNewBlocked(string title, int count, string link)
         {
             var settings = ReadValues(Settings);
             if (IsOn(settings, Setting.SettingItem.NotifyOnIncomingMsg))
                 CWin32Prt.ShowToast(Guid.Empty, title, count + " new", link);
+            if (!IsOn(settings, Setting.SettingItem.LiveTile)) return;
+            var tile = ShellTile.ActiveTiles.FirstOrDefault(t => t.NavigationUri.OriginalString == "/Views/MainPage.xaml");
+            if (tile != null)
+                tile.Update(new StandardTileData { Count = Math.Min(Count("NewBlockedCalls") + Count("NewBlockedMessages"), 99) });
         }
 
         /// <summary>Why the rules block a call (text null) or an SMS, or null when it passes.</summary>
