@@ -24,8 +24,6 @@ namespace PhoneHost
 
         private readonly Context _context = new Context();  // held: a collectible context no one holds is unloaded
         private readonly object _host;
-        // held, or the collected context unloads and the app's later loads fail
-        private readonly Context _context = new Context();
 
         public AppProcess(TextReader input = null, TextWriter output = null)
         {
