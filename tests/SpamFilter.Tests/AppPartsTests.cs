@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.IO.IsolatedStorage;
 using System.Reflection;
 using Nokia.SpamFilter.DataAccess;
 using Nokia.SpamFilter.UI;
@@ -25,7 +24,6 @@ namespace SpamFilter.Tests
         public AppPartsTests()
         {
             Device.Folder = Path.Combine(Path.GetTempPath(), "phone-" + Guid.NewGuid().ToString("N"));
-            IsolatedStorageFile.GetUserStoreForApplication().Remove();
             AppData.Clear();
             AppData.PhoneBookContacts = new List<Contact>();
             BlacklistViewModel.RemovedBlacklistPhoneNumber = null;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.IO.IsolatedStorage;
 using System.Linq;
 using Nokia.SpamFilter.DataAccess;
 using Nokia.SpamFilter.UI;
@@ -157,7 +156,6 @@ namespace SpamFilter.Tests
         {
             Device.Folder = Path.Combine(Path.GetTempPath(), "phone-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(Path.Combine(Device.Folder, "service"));
-            IsolatedStorageFile.GetUserStoreForApplication().Remove();
             AppData.Clear();
             AppData.PhoneBookContacts = new List<Contact>();
             try

@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using System.IO.IsolatedStorage;
 using System.Linq;
 using Nokia.SpamFilter.DataAccess;
 using Nokia.SpamFilter.RpcClientPrt;
@@ -21,7 +20,6 @@ namespace SpamFilter.Tests
         public PhoneServiceTests()
         {
             Device.Folder = Path.Combine(Path.GetTempPath(), "phone-" + Guid.NewGuid().ToString("N"));
-            IsolatedStorageFile.GetUserStoreForApplication().Remove();
             _rpc = RpcClient.Instance();
             _rpc.Connect();
         }

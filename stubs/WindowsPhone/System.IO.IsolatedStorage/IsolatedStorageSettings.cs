@@ -63,8 +63,8 @@ namespace System.IO.IsolatedStorage
             }
         }
 
-        /// <summary>Stand-in only: re-reads the saved file into this instance (the host's next start of the app).</summary>
-        public void Reload()
+        /// <summary>Reads the saved file into this instance.</summary>
+        private void Reload()
         {
             _values.Clear();
             using (var store = IsolatedStorageFile.GetUserStoreForApplication())
