@@ -45,6 +45,13 @@ namespace SpamFilter.Tests
         }
 
         [Fact]
+        public void AboutPageShowsTheAppsVersion()
+        {
+            using (var phone = new TestPhone())
+                Assert.Contains("about\n1.0.0.0\n", phone.Start("/SpamFilterHelp/Views/AboutPage.xaml").Replace("\r", ""));
+        }
+
+        [Fact]
         public void ProtocolLinksAndTilesOpenTheirPagesAndBlockedCallsToast()
         {
             using (var phone = new TestPhone())

@@ -13,8 +13,9 @@ namespace SpamFilterHelp.Views
             
             DataContext = this;
 
-            // The full name is read but not stored or shown, and txtVersion is never set here.
+            // The version number from the full name ("Name, Version=x.x.x.x, Culture=..., PublicKeyToken=...").
             string fullname = Assembly.GetExecutingAssembly().FullName;
+            txtVersion.Text = fullname.Split('=')[1].Split(',')[0];
         }
     }
 }
