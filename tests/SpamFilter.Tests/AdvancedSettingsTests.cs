@@ -107,6 +107,21 @@ namespace SpamFilter.Tests
         }
 
         [Fact]
+        public void LiveTileCountFallsAsBlockedCallsAndSmsAreViewed()
+        {
+            using (var phone = new TestPhone())
+            {
+                phone.Start();
+                phone.Run("tap ButtonAccept", "tap ButtonAdvanced", "check ToggleSwitchPrivate", "check ToggleSwitchLivetile");
+                File.WriteAllText(Path.Combine(phone.Folder, "calls.txt"), "2026-01-01 10:00:00\t\n2026-01-01 11:00:00\t\n");
+                File.WriteAllText(Path.Combine(phone.Folder, "sms.txt"), "2026-01-01 10:00:00\t\thi\n");
+                Assert.Contains("* tile: updated /Views/MainPage.xaml \"Spam filter\" count 3", phone.Run("back"));
+                Assert.Contains("* tile: updated /Views/MainPage.xaml \"Spam filter\" count 1 ", phone.Run("tap ViewBlockedCall"));
+                Assert.Contains("* tile: updated /Views/MainPage.xaml \"Spam filter\" back", phone.Run("back", "tap ViewBlockedSMS"));
+            }
+        }
+
+        [Fact]
         public void ManualUpdateTakesKeywordsAndBackWithExitAppSavesAndEnds()
         {
             using (var phone = new TestPhone("keywords.txt", "casino\n"))

@@ -1,6 +1,6 @@
 // Stand-in for the phone's call and SMS filtering service (RpcClientPrt.RpcClient): keeps the app's rules in the
 // phone folder, filters the calls and SMS the phone folder holds and records the blocked ones in the app's store;
-// new blocked ones raise a toast and the main tile's count when the app has turned those settings on.
+// new blocked ones raise a toast and the main tile's count when the app has turned those settings on; reading them lowers the count.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -182,12 +182,14 @@ namespace Nokia.SpamFilter.RpcClientPrt
         {
             Check();
             SetCount("NewBlockedCalls", 0);
+            UpdateTileCount(ReadValues(Settings));
         }
 
         public void ResetNewBlockedMessageCount()
         {
             Check();
             SetCount("NewBlockedMessages", 0);
+            UpdateTileCount(ReadValues(Settings));
         }
 
         /// <summary>
@@ -199,6 +201,12 @@ namespace Nokia.SpamFilter.RpcClientPrt
             var settings = ReadValues(Settings);
             if (IsOn(settings, Setting.SettingItem.NotifyOnIncomingMsg))
                 CWin32Prt.ShowToast(Guid.Empty, title, count + " new", link);
+            UpdateTileCount(settings);
+        }
+
+        /// <summary>With the live tile on, the main tile's count shows what is still new; none left clears it.</summary>
+        private static void UpdateTileCount(Dictionary<string, string> settings)
+        {
             if (!IsOn(settings, Setting.SettingItem.LiveTile)) return;
             var tile = ShellTile.ActiveTiles.FirstOrDefault(t => t.NavigationUri.OriginalString == "/Views/MainPage.xaml");
             if (tile != null)
