@@ -92,22 +92,7 @@ namespace SpamFilter.Tests
         }
 
         [Fact]
-        public void LiveTileCountRisesWithNewBlockedCallsAndSms()
-        {
-            using (var phone = new TestPhone())
-            {
-                phone.Start();
-                phone.Run("tap ButtonAccept", "tap ButtonAdvanced", "check ToggleSwitchPrivate", "check ToggleSwitchLivetile");
-                File.WriteAllText(Path.Combine(phone.Folder, "calls.txt"), "2026-01-01 10:00:00\t\n");
-                File.WriteAllText(Path.Combine(phone.Folder, "sms.txt"), "2026-01-01 10:00:00\t\thi\n");
-                Assert.Contains("* tile: updated /Views/MainPage.xaml \"Spam filter\" count 2", phone.Run("back"));
-                phone.Run("quit");
-                Assert.Contains("* tile tapped: /Views/MainPage.xaml \"Spam filter\" count 2", phone.Start("/Views/MainPage.xaml"));
-            }
-        }
-
-        [Fact]
-        public void LiveTileCountFallsAsBlockedCallsAndSmsAreViewed()
+        public void LiveTileCountRisesWithNewBlockedCallsAndSmsAndFallsAsTheyAreViewed()
         {
             using (var phone = new TestPhone())
             {
@@ -116,6 +101,8 @@ namespace SpamFilter.Tests
                 File.WriteAllText(Path.Combine(phone.Folder, "calls.txt"), "2026-01-01 10:00:00\t\n2026-01-01 11:00:00\t\n");
                 File.WriteAllText(Path.Combine(phone.Folder, "sms.txt"), "2026-01-01 10:00:00\t\thi\n");
                 Assert.Contains("* tile: updated /Views/MainPage.xaml \"Spam filter\" count 3", phone.Run("back"));
+                phone.Run("quit");
+                Assert.Contains("* tile tapped: /Views/MainPage.xaml \"Spam filter\" count 3", phone.Start("/Views/MainPage.xaml"));
                 Assert.Contains("* tile: updated /Views/MainPage.xaml \"Spam filter\" count 1 ", phone.Run("tap ViewBlockedCall"));
                 Assert.Contains("* tile: updated /Views/MainPage.xaml \"Spam filter\" back", phone.Run("back", "tap ViewBlockedSMS"));
             }
