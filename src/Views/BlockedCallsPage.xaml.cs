@@ -211,6 +211,7 @@ namespace Nokia.SpamFilter.UI.Views
             if (this._navigatedFromOBA)
             {
                 this._navigatedFromOBA = false;
+                e.Cancel = true;
                 base.NavigationService.Navigate(new Uri("/Views/MainPage.xaml", UriKind.Relative));
             }
         }

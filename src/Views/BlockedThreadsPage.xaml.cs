@@ -215,6 +215,7 @@ namespace Nokia.SpamFilter.UI.Views
             if (_navigatedFromOBA)
             {
                 _navigatedFromOBA = false;
+                e.Cancel = true;
                 NavigationService.Navigate(new System.Uri("/Views/MainPage.xaml", System.UriKind.Relative));
             }
         }

@@ -63,8 +63,8 @@ namespace PhoneStandIn
         }
 
         /// <summary>
-        /// The hardware back key: BackKeyPress and OnBackKeyPress on the page; unless cancelled (or the page navigates)
-        /// the frame goes back, or on the first page the app closes (Closing).
+        /// The hardware back key: BackKeyPress and OnBackKeyPress on the page; unless cancelled the frame goes back,
+        /// or on the first page the app closes (Closing).
         /// </summary>
         public static void Back()
         {
@@ -73,8 +73,7 @@ namespace PhoneStandIn
                 var page = Page;
                 var e = new CancelEventArgs();
                 if (page != null) page.PressBack(e);
-                // a navigation the page started on the back key goes ahead instead of the back
-                if (e.Cancel || !IsRunning || Frame.IsNavigating) return;
+                if (e.Cancel || !IsRunning) return;
                 if (Frame.CanGoBack) Frame.GoBack();
                 else Close(false);
             });

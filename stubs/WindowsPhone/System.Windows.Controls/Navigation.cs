@@ -39,7 +39,6 @@ namespace System.Windows.Controls
         public bool CanGoBack { get { return _journal.Count > 0; } }
         public bool CanGoForward { get { return false; } }
         internal IEnumerable<JournalEntry> Journal { get { return _journal.ToList(); } }
-        internal bool IsNavigating { get { return _pending != null; } }
 
         public event NavigatedEventHandler Navigated;
         public event NavigatingCancelEventHandler Navigating;
