@@ -273,6 +273,11 @@ namespace Nokia.SpamFilter.UI.ViewModels
                     _timer.Change(Convert.ToInt32(span.TotalMilliseconds), Timeout.Infinite);
                 }
             }
+            else
+            {
+                // Any other schedule has no expiry: a timer armed for an earlier one is stopped.
+                _timer.Change(Timeout.Infinite, Timeout.Infinite);
+            }
 
             // After ScheduleExpired is queued, this still shows the old settings. The summary is
             // refreshed when the queued expiry runs ProcessChanges.

@@ -65,6 +65,15 @@ namespace SpamFilter.Tests
                 }
                 Assert.Contains("ToggleSwitchAllowList Allow list: off", main);
                 Assert.Equal(false, new StorageAccessor().GetAllSettings()[Setting.SettingsKeyStr[(int)Setting.SettingItem.EnableAutoAllow]]);
+
+                // switched to daily before it ends, a once schedule no longer turns the allow list off
+                if (DateTime.Now.Second >= 55) Thread.Sleep(6000);
+                from = DateTime.Now;
+                to = from.AddMinutes(1);
+                phone.Run("tap TextScheduleAbstract", "tap scheduled", "tap once", "type FromTimePicker " + from.ToString("HH:mm"),
+                    "type ToTimePicker " + to.ToString("HH:mm"), "appbar 0", "check ToggleSwitchAllowList", "tap TextScheduleAbstract", "tap daily", "appbar 0");
+                Thread.Sleep(to.AddSeconds(2 - to.Second) - DateTime.Now);
+                Assert.Contains("ToggleSwitchAllowList Allow list: on", phone.Run("screen"));
             }
         }
 
