@@ -247,7 +247,8 @@ namespace Nokia.SpamFilter.UI.Views
             {
                 if (!this.ViewModel.InBlacklist(this._phoneNumber))
                 {
-                    if (!this._inWhitelist && !this._latestBlockedMessage.BlockedBy.Contains("bl"))
+                    // With no latest message the button kept its trust label.
+                    if (!this._inWhitelist && (this._latestBlockedMessage == null || !this._latestBlockedMessage.BlockedBy.Contains("bl")))
                     {
                         this.TrustNumber();
                     }

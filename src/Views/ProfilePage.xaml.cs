@@ -453,9 +453,9 @@ namespace Nokia.SpamFilter.UI.Views
             }
             else
             {
-                // Here _latestBlockedMessage is not checked for null; the condition repeats the
-                // choice made in ShowBlockMsgistNumProfile, so the action matches the label.
-                if (this._latestBlockedMessage.BlockedBy.Contains("bl") || AppData.InWhitelist(this.ViewModel.PhoneNumberString))
+                // The condition repeats the choice made in ShowBlockMsgistNumProfile, so the action
+                // matches the label; with no blocked message, a number not yet trusted is trusted.
+                if ((this._latestBlockedMessage != null && this._latestBlockedMessage.BlockedBy.Contains("bl")) || AppData.InWhitelist(this.ViewModel.PhoneNumberString))
                 {
                     if (AppData.GetBlacklistAmount() >= 1000)
                     {
@@ -469,10 +469,10 @@ namespace Nokia.SpamFilter.UI.Views
                 else
                 {
                     this.TrustNumber();
+                    // The other paths have already gone back.
+                    GoToLastPage();
                 }
             }
-            // Runs after every path, including ones that have already gone back.
-            GoToLastPage();
         }
 
         private bool IsInBlackList()
