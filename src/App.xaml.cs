@@ -143,9 +143,7 @@ namespace Nokia.SpamFilter.UI
                 // An unhandled exception has occurred; break into the debugger
                 Debugger.Break();
             }
-            // Every unhandled exception is swallowed, so the app keeps running instead of
-            // terminating.
-            e.Handled = true;
+            // Left unhandled, so the phone ends the app instead of running on in an unknown state.
         }
 
         #region Phone application initialization
