@@ -168,7 +168,7 @@ namespace Nokia.SpamFilter.UI
 
         /// <summary>
         /// Connects once, on first access; if the instance call or Connect throws, the error is
-        /// swallowed and this returns null, so callers must cope with null.
+        /// passed on to the caller and the next access tries again.
         /// </summary>
         public static RpcClient RpcClient
         {
@@ -185,6 +185,7 @@ namespace Nokia.SpamFilter.UI
                 catch
                 {
                     _rpcClient = null;
+                    throw;
                 }
                 return _rpcClient;
             }

@@ -26,7 +26,7 @@ namespace Nokia.SpamFilter.UI
         }
 
         /// <summary>
-        /// A service that cannot be reached (AppData.RpcClient is null) counts as version 0.0.
+        /// A service that cannot be reached (AppData.RpcClient throws) counts as version 0.0.
         /// </summary>
         private static RpcInterfaceVersion GetVersion()
         {

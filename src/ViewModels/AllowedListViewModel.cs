@@ -98,7 +98,7 @@ namespace Nokia.SpamFilter.UI.ViewModels
             return "";
         }
 
-        public AllowedListViewModel(string count)
+        public AllowedListViewModel(string count) : this()
         {
             this.countTips = count;
         }
@@ -176,7 +176,7 @@ namespace Nokia.SpamFilter.UI.ViewModels
             else
             {
                 
-                this.AllowedlistNumbers.Insert(0, new AllowedListNumber() { Number = number, NumberVisibility = Visibility.Visible });
+                this.AllowedlistNumbers.Insert(0, new AllowedListNumber() { Number = number, NumberVisibility = Visibility.Collapsed });
 
             }
         }

@@ -196,13 +196,13 @@ namespace Nokia.SpamFilter.UI.ViewModels
                 #region Notification
 
                 this.WhitelistItems.Add(tmpWhitelistItems[tmpWhitelistItems.Count() - 1]);
-                // If notifying fails, the entry just appended in memory is taken off the end
-                // again.
+                // If notifying fails, the entry just appended is taken off the end in memory and
+                // out of storage again.
                 if (notifySucces == false)
                 {
-                    tmpWhitelistItems.RemoveAt(tmpWhitelistItems.Count() - 1);
                     this.WhitelistItems.RemoveAt(this.WhitelistItems.Count() - 1);
                     AppData.StorageAccessor.RemoveWhitelist(tmpWhitelistItems);
+                    tmpWhitelistItems.RemoveAt(tmpWhitelistItems.Count() - 1);
                 }
 
                 #endregion

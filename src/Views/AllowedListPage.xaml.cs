@@ -894,7 +894,7 @@ namespace Nokia.SpamFilter.UI.Views
             // Only elements inside the selector's own bounds are hit, so rows outside the viewport
             // keep their old runs until the next call. Only TextBlocks whose Tag contains
             // "Highlight" are collected.
-            Rect rect = new Rect(0, 0, (_longListSelector as FrameworkElement).Width, (_longListSelector as FrameworkElement).Height);
+            Rect rect = new Rect(0, 0, (_longListSelector as FrameworkElement).ActualWidth, (_longListSelector as FrameworkElement).ActualHeight);
             IEnumerable<UIElement> hitElements = VisualTreeHelper.FindElementsInHostCoordinates(rect, _longListSelector);
             foreach (var element in hitElements)
             {

@@ -248,11 +248,12 @@ namespace Nokia.SpamFilter.UI.Views
         protected virtual void ContactsSearchCompleted(object sender, ContactsSearchEventArgs e)
         {
             int index = 0;
-            // If the list was cleared before results arrive, a new search is started, but this
-            // pass still adds to the null list.
+            // If the list was cleared before results arrive, a new search is started and fills it
+            // instead of this pass.
             if (AppData.PhoneBookContacts == null)
             {
                 LoadContactsFromPhoneBook();
+                return;
             }
             foreach (Microsoft.Phone.UserData.Contact item in e.Results)
             {

@@ -134,9 +134,8 @@ namespace Nokia.SpamFilter.UI.Views
         /// </summary>
         private void Show()
         {
-            // Unlike TextChanged, this checks the raw text without trimming, so a box holding only
-            // spaces leaves the button enabled.
-            UpdateApplicationBarSearchButton(!string.IsNullOrEmpty(TextBoxNumber.Text));
+            // Normalised as in TextChanged, so a box holding only spaces leaves the button disabled.
+            UpdateApplicationBarSearchButton(!string.IsNullOrEmpty(TextBoxNumber.Text.Trim().Replace(" ", string.Empty)));
         }
 
         #endregion

@@ -388,6 +388,8 @@ namespace Nokia.SpamFilter.UI.Views.UserControls
                 }
                 _popup = null;
                 IsPopup = false;
+                ParentPage.BackKeyPress -= RootPageBackKeyPress;
+                ParentPage.OrientationChanged -= RootPageOrientationChanged;
             }
         }
 
