@@ -10,7 +10,7 @@ namespace Nokia.SpamFilter.DataAccess
         /// <summary>
         /// Keeps digits and the dial characters '+', '*' and '#'; null stays null.
         /// </summary>
-        public static string RemovePhoneNumberSoymol(string phoneNumber)
+        public static string RemovePhoneNumberSymbol(string phoneNumber)
         {
             if (phoneNumber == null)
             {
@@ -27,9 +27,9 @@ namespace Nokia.SpamFilter.DataAccess
             return sb.ToString();
         }
 
-        public static List<string> RemovePhoneNumbersSoymol(List<string> phoneNumbers)
+        public static List<string> RemovePhoneNumbersSymbol(List<string> phoneNumbers)
         {
-            return phoneNumbers == null ? null : phoneNumbers.Select(RemovePhoneNumberSoymol).ToList();
+            return phoneNumbers == null ? null : phoneNumbers.Select(RemovePhoneNumberSymbol).ToList();
         }
 
         /// <summary>
@@ -72,7 +72,7 @@ namespace Nokia.SpamFilter.DataAccess
 
         private static string Normalize(string phoneNumber)
         {
-            string s = RemovePhoneNumberSoymol(phoneNumber);
+            string s = RemovePhoneNumberSymbol(phoneNumber);
             if (s != null && s.StartsWith("+"))
             {
                 s = "00" + s.Substring(1);

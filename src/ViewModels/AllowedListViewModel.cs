@@ -224,7 +224,7 @@ namespace Nokia.SpamFilter.UI.ViewModels
                 for (int i = 0; i < RemovedAllowedlistItems.Count; i++)
                 {
                     // Numbers are rewritten in place before the single batch write.
-                    RemovedAllowedlistItems[i].PhoneNumber = PhoneNumbersUtils.RemovePhoneNumberSoymol(RemovedAllowedlistItems[i].PhoneNumber);
+                    RemovedAllowedlistItems[i].PhoneNumber = PhoneNumbersUtils.RemovePhoneNumberSymbol(RemovedAllowedlistItems[i].PhoneNumber);
                 }
                 AppData.StorageAccessor.RemoveAllowlist(RemovedAllowedlistItems);
                 // Clearing after the write stops a later call from removing the same entries
@@ -256,7 +256,7 @@ namespace Nokia.SpamFilter.UI.ViewModels
                 }
                 // The filtering service is notified once per call, after the loop, not once per
                 // entry.
-                AppData.RpcClient.NotifyAllowlistChanged(false, AppData.BuildPhoneNumberString(PhoneNumbersUtils.RemovePhoneNumbersSoymol(allowedPhonenumbers)));
+                AppData.RpcClient.NotifyAllowlistChanged(false, AppData.BuildPhoneNumberString(PhoneNumbersUtils.RemovePhoneNumbersSymbol(allowedPhonenumbers)));
             }
         }
 
@@ -270,7 +270,7 @@ namespace Nokia.SpamFilter.UI.ViewModels
             {
                 this.RemovedAllowedlistItems.Add(new AllowListItem() { PhoneNumber = allowedlistNumber.Number });
                 this.AllowedlistNumbers.Remove(allowedlistNumber);
-                AppData.RpcClient.NotifyAllowlistChanged(false, PhoneNumbersUtils.RemovePhoneNumberSoymol(allowedlistNumber.Number));
+                AppData.RpcClient.NotifyAllowlistChanged(false, PhoneNumbersUtils.RemovePhoneNumberSymbol(allowedlistNumber.Number));
                 View_CollectionChanged(null, null);
             }
         }

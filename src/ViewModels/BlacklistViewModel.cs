@@ -200,7 +200,7 @@ namespace Nokia.SpamFilter.UI.ViewModels
         /// </summary>
         public void RemoveBlacklistFromFile()
         {
-            // Numbers are rewritten in place through RemovePhoneNumberSoymol before the storage
+            // Numbers are rewritten in place through RemovePhoneNumberSymbol before the storage
             // call. Clearing afterwards means each save writes only removals since the last save.
             // If RemoveBlacklist throws, the list is not cleared but its numbers are already
             // rewritten.
@@ -208,7 +208,7 @@ namespace Nokia.SpamFilter.UI.ViewModels
             {
                 for (int i = 0; i < RemovedBlacklistItems.Count; i++)
                 {
-                    RemovedBlacklistItems[i].PhoneNumber = PhoneNumbersUtils.RemovePhoneNumberSoymol(RemovedBlacklistItems[i].PhoneNumber);
+                    RemovedBlacklistItems[i].PhoneNumber = PhoneNumbersUtils.RemovePhoneNumberSymbol(RemovedBlacklistItems[i].PhoneNumber);
                 }
                 AppData.StorageAccessor.RemoveBlacklist(this.RemovedBlacklistItems);
                 this.RemovedBlacklistItems.Clear();
@@ -230,7 +230,7 @@ namespace Nokia.SpamFilter.UI.ViewModels
             {
                 this.RemovedBlacklistItems.Add(new BlacklistItem { PhoneNumber = blacklistNumber.Number });
                 this.BlacklistNumbers.Remove(blacklistNumber);
-                AppData.RpcClient.NotifyBlacklistWhitelistChanged(true, false, PhoneNumbersUtils.RemovePhoneNumberSoymol(blacklistNumber.Number));
+                AppData.RpcClient.NotifyBlacklistWhitelistChanged(true, false, PhoneNumbersUtils.RemovePhoneNumberSymbol(blacklistNumber.Number));
             }
         }
 
@@ -255,7 +255,7 @@ namespace Nokia.SpamFilter.UI.ViewModels
                     }
                 }
 
-                AppData.RpcClient.NotifyBlacklistWhitelistChanged(true, false, AppData.BuildPhoneNumberString(PhoneNumbersUtils.RemovePhoneNumbersSoymol(numberList)));
+                AppData.RpcClient.NotifyBlacklistWhitelistChanged(true, false, AppData.BuildPhoneNumberString(PhoneNumbersUtils.RemovePhoneNumbersSymbol(numberList)));
             }
         }
 

@@ -345,7 +345,7 @@ namespace Nokia.SpamFilter.UI.ViewModels
             }
 
             //Notify RPC
-            Boolean answer = AppData.RpcClient.NotifyBlacklistWhitelistChanged(true, true, PhoneNumbersUtils.RemovePhoneNumberSoymol(number));
+            Boolean answer = AppData.RpcClient.NotifyBlacklistWhitelistChanged(true, true, PhoneNumbersUtils.RemovePhoneNumberSymbol(number));
             // The number is taken off the whitelist only when the service accepted the block, so
             // it is never left on both lists.
             if (answer == true && InWhitelist(number))
@@ -411,7 +411,7 @@ namespace Nokia.SpamFilter.UI.ViewModels
                 }
 
                 // The service is told the entry's own stored number, not the number passed in.
-                AppData.RpcClient.NotifyBlacklistWhitelistChanged(true, false, PhoneNumbersUtils.RemovePhoneNumberSoymol(removedBlackListItem.PhoneNumber));
+                AppData.RpcClient.NotifyBlacklistWhitelistChanged(true, false, PhoneNumbersUtils.RemovePhoneNumberSymbol(removedBlackListItem.PhoneNumber));
             }
            
         }

@@ -418,7 +418,7 @@ namespace Nokia.SpamFilter.UI.ViewModels
 
             {
                 // notify DC blacklist changed
-                if (AppData.RpcClient.NotifyBlacklistWhitelistChanged(true, true, PhoneNumbersUtils.RemovePhoneNumberSoymol(number)))
+                if (AppData.RpcClient.NotifyBlacklistWhitelistChanged(true, true, PhoneNumbersUtils.RemovePhoneNumberSymbol(number)))
                 {
                     // A number is never left on both lists. It is removed from whitelist storage,
                     // from the service and from memory.
@@ -467,7 +467,7 @@ namespace Nokia.SpamFilter.UI.ViewModels
 
                     this.BlacklistItems.Remove(tmpItem);
                     // notify DC we unblocked number (this also removes number from filteringRules)
-                    AppData.RpcClient.NotifyBlacklistWhitelistChanged(true, false, PhoneNumbersUtils.RemovePhoneNumberSoymol(tmpItem.PhoneNumber));
+                    AppData.RpcClient.NotifyBlacklistWhitelistChanged(true, false, PhoneNumbersUtils.RemovePhoneNumberSymbol(tmpItem.PhoneNumber));
                 }
 
                 this.RemoveBlacklistFromFile();

@@ -466,7 +466,7 @@ namespace Nokia.SpamFilter.UI.ViewModels
                 }
 
                 // The service is given the number with its symbols stripped.
-                AppData.RpcClient.NotifyBlacklistWhitelistChanged(false, true, PhoneNumbersUtils.RemovePhoneNumberSoymol(phoneNumber));
+                AppData.RpcClient.NotifyBlacklistWhitelistChanged(false, true, PhoneNumbersUtils.RemovePhoneNumberSymbol(phoneNumber));
             }
         }
 
@@ -503,7 +503,7 @@ namespace Nokia.SpamFilter.UI.ViewModels
 
             // The number is taken off the whitelist only if the service accepted the blacklist
             // change and the number is currently trusted.
-            if (AppData.RpcClient.NotifyBlacklistWhitelistChanged(true, true, PhoneNumbersUtils.RemovePhoneNumberSoymol(number)) && InWhitelist(number))
+            if (AppData.RpcClient.NotifyBlacklistWhitelistChanged(true, true, PhoneNumbersUtils.RemovePhoneNumberSymbol(number)) && InWhitelist(number))
             {
                 // Remove from whitelist
                 AppData.RpcClient.NotifyBlacklistWhitelistChanged(false, false, AppData.NormalizePhoneNumber(number)); // Remove from whitelist database
@@ -536,7 +536,7 @@ namespace Nokia.SpamFilter.UI.ViewModels
                     TmpBlacklistItems.Add(b);
                     BlacklistItems.Remove(b);
 
-                    AppData.RpcClient.NotifyBlacklistWhitelistChanged(true, false, PhoneNumbersUtils.RemovePhoneNumberSoymol(b.PhoneNumber));
+                    AppData.RpcClient.NotifyBlacklistWhitelistChanged(true, false, PhoneNumbersUtils.RemovePhoneNumberSymbol(b.PhoneNumber));
                 }
                 RemoveBlacklistFromFile();
             }

@@ -39,7 +39,7 @@ namespace Nokia.SpamFilter.UI.ViewModels
                 {
                     // Stored numbers have symbols stripped, so matching against stored entries
                     // uses the cleaned form.
-                    allowListItems.Add(new AllowListItem() { PhoneNumber = PhoneNumbersUtils.RemovePhoneNumberSoymol(numbers[i].PhoneNumber) });
+                    allowListItems.Add(new AllowListItem() { PhoneNumber = PhoneNumbersUtils.RemovePhoneNumberSymbol(numbers[i].PhoneNumber) });
                 }
                 if (allowListItems.Count > 0)
                 {
@@ -56,7 +56,7 @@ namespace Nokia.SpamFilter.UI.ViewModels
                     AllowedListViewModel.AddedAllowedlistPhoneNumbers = tempNumbers;
 
                     //RPC notify
-                    AppData.RpcClient.NotifyAllowlistChanged(true, AppData.BuildPhoneNumberString(PhoneNumbersUtils.RemovePhoneNumbersSoymol(tempNumbers)));
+                    AppData.RpcClient.NotifyAllowlistChanged(true, AppData.BuildPhoneNumberString(PhoneNumbersUtils.RemovePhoneNumbersSymbol(tempNumbers)));
                 }
             }
         }

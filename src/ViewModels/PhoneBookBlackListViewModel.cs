@@ -38,12 +38,12 @@ namespace Nokia.SpamFilter.UI.ViewModels
                 List<WhitelistItem> whitelistItems = new List<WhitelistItem>();
                 for (int i = 0; i < numbers.Count; i++)
                 {
-                    blackListItems.Add(new BlacklistItem() { PhoneNumber = PhoneNumbersUtils.RemovePhoneNumberSoymol(numbers[i].PhoneNumber) });
+                    blackListItems.Add(new BlacklistItem() { PhoneNumber = PhoneNumbersUtils.RemovePhoneNumberSymbol(numbers[i].PhoneNumber) });
                     // The whitelist check uses the raw number, but the item queued for removal
                     // uses the stripped form.
                     if (IsNumberInWhitelist(numbers[i].PhoneNumber)) 
                     { 
-                        whitelistItems.Add(new WhitelistItem() { PhoneNumber = PhoneNumbersUtils.RemovePhoneNumberSoymol(numbers[i].PhoneNumber) }); 
+                        whitelistItems.Add(new WhitelistItem() { PhoneNumber = PhoneNumbersUtils.RemovePhoneNumberSymbol(numbers[i].PhoneNumber) }); 
                     }
                 }
                 // Always true here, as one blocked item is made per input number; the outer check
@@ -61,7 +61,7 @@ namespace Nokia.SpamFilter.UI.ViewModels
                     BlacklistViewModel.AddedBlacklistPhoneNumbers = tempNumbers;
 
                     //RPC notify
-                    AppData.RpcClient.NotifyBlacklistWhitelistChanged(true, true, AppData.BuildPhoneNumberString(PhoneNumbersUtils.RemovePhoneNumbersSoymol(tempNumbers)));
+                    AppData.RpcClient.NotifyBlacklistWhitelistChanged(true, true, AppData.BuildPhoneNumberString(PhoneNumbersUtils.RemovePhoneNumbersSymbol(tempNumbers)));
 
                     //Remove whitelist
                     if (whitelistItems.Count() > 0)
@@ -77,7 +77,7 @@ namespace Nokia.SpamFilter.UI.ViewModels
                         AppData.StorageAccessor.RemoveWhitelist(whitelistItems);
 
                         //RPC notify
-                        AppData.RpcClient.NotifyBlacklistWhitelistChanged(false, false, AppData.BuildPhoneNumberString(PhoneNumbersUtils.RemovePhoneNumbersSoymol(removeList)));
+                        AppData.RpcClient.NotifyBlacklistWhitelistChanged(false, false, AppData.BuildPhoneNumberString(PhoneNumbersUtils.RemovePhoneNumbersSymbol(removeList)));
                     }
                 }
             }

@@ -119,7 +119,7 @@ namespace Nokia.SpamFilter.UI.ViewModels
                 AppData.StorageAccessor.RemoveBlacklist(removed);
                 foreach (BlacklistItem item in removed)
                 {
-                    AppData.RpcClient.NotifyBlacklistWhitelistChanged(true, false, PhoneNumbersUtils.RemovePhoneNumberSoymol(item.PhoneNumber));
+                    AppData.RpcClient.NotifyBlacklistWhitelistChanged(true, false, PhoneNumbersUtils.RemovePhoneNumberSymbol(item.PhoneNumber));
                 }
             }
             BlacklistViewModel.RemovedBlacklistPhoneNumber = PhoneNumber.Number;
@@ -140,7 +140,7 @@ namespace Nokia.SpamFilter.UI.ViewModels
             if (removed.Count > 0)
             {
                 AppData.StorageAccessor.RemoveAllowlist(removed);
-                AppData.RpcClient.NotifyAllowlistChanged(false, AppData.BuildPhoneNumberString(PhoneNumbersUtils.RemovePhoneNumbersSoymol(removed.Select(a => a.PhoneNumber).ToList())));
+                AppData.RpcClient.NotifyAllowlistChanged(false, AppData.BuildPhoneNumberString(PhoneNumbersUtils.RemovePhoneNumbersSymbol(removed.Select(a => a.PhoneNumber).ToList())));
             }
             AllowedListViewModel.RemovedAllowedlistPhoneNumber = PhoneNumber.Number;
         }
@@ -158,10 +158,10 @@ namespace Nokia.SpamFilter.UI.ViewModels
             }
 
             AppData.StorageAccessor.AddBlacklist(new List<BlacklistItem> { item });
-            if (AppData.RpcClient.NotifyBlacklistWhitelistChanged(true, true, PhoneNumbersUtils.RemovePhoneNumberSoymol(item.PhoneNumber)) && AppData.InWhitelist(item.PhoneNumber))
+            if (AppData.RpcClient.NotifyBlacklistWhitelistChanged(true, true, PhoneNumbersUtils.RemovePhoneNumberSymbol(item.PhoneNumber)) && AppData.InWhitelist(item.PhoneNumber))
             {
                 AppData.StorageAccessor.RemoveWhitelist(new List<WhitelistItem> { PhoneNumber.ConvertToWhitelistItem() });
-                AppData.RpcClient.NotifyBlacklistWhitelistChanged(false, false, PhoneNumbersUtils.RemovePhoneNumberSoymol(item.PhoneNumber));
+                AppData.RpcClient.NotifyBlacklistWhitelistChanged(false, false, PhoneNumbersUtils.RemovePhoneNumberSymbol(item.PhoneNumber));
             }
         }
 
@@ -182,7 +182,7 @@ namespace Nokia.SpamFilter.UI.ViewModels
             {
                 return false;
             }
-            if (!AppData.RpcClient.NotifyBlacklistWhitelistChanged(false, true, PhoneNumbersUtils.RemovePhoneNumberSoymol(item.PhoneNumber)))
+            if (!AppData.RpcClient.NotifyBlacklistWhitelistChanged(false, true, PhoneNumbersUtils.RemovePhoneNumberSymbol(item.PhoneNumber)))
             {
                 AppData.StorageAccessor.RemoveWhitelist(items);
                 return false;

@@ -115,7 +115,7 @@ namespace Nokia.SpamFilter.UI.Views
             // Loaded. Only ordinary numbers have their symbols removed.
             if (PhoneNumbersUtils.IsPrivateNumber(_callerPhoneNumber) == false)
             {
-                _callerPhoneNumber = PhoneNumbersUtils.RemovePhoneNumberSoymol(_callerPhoneNumber);
+                _callerPhoneNumber = PhoneNumbersUtils.RemovePhoneNumberSymbol(_callerPhoneNumber);
             }
         }
 
@@ -275,14 +275,14 @@ namespace Nokia.SpamFilter.UI.Views
 
                 // The whitelist entry is removed only when the first notification returns true.
                 // The stored blacklist item has already been added either way.
-                if (AppData.RpcClient.NotifyBlacklistWhitelistChanged(true, true, PhoneNumbersUtils.RemovePhoneNumberSoymol(_callerPhoneNumber)))
+                if (AppData.RpcClient.NotifyBlacklistWhitelistChanged(true, true, PhoneNumbersUtils.RemovePhoneNumberSymbol(_callerPhoneNumber)))
                 {
                     // The match uses IsSameNumber rather than string equality, so stored entries
                     // written in a different format still count.
                     if (AppData.RawWhitelist != null && AppData.RawWhitelist.Any(w => PhoneNumbersUtils.IsSameNumber(w.PhoneNumber, _callerPhoneNumber)))
                     {
                         // This notification uses NormalizePhoneNumber, while the one above uses
-                        // RemovePhoneNumberSoymol. Both calls receive the same caller number.
+                        // RemovePhoneNumberSymbol. Both calls receive the same caller number.
                         AppData.RpcClient.NotifyBlacklistWhitelistChanged(false, false, AppData.NormalizePhoneNumber(_callerPhoneNumber));
 
                         List<WhitelistItem> whitelistItems = new List<WhitelistItem>();

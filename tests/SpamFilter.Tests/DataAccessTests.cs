@@ -36,9 +36,9 @@ namespace SpamFilter.Tests
             Assert.False(PhoneNumbersUtils.IsSameNumber("+86 10 123-4567", "0101234567"));
             Assert.False(PhoneNumbersUtils.IsSameNumber(7, "123", "0123"));
 
-            Assert.Equal("+15551234567", PhoneNumbersUtils.RemovePhoneNumberSoymol("+1 (555) 123-4567"));
-            Assert.Null(PhoneNumbersUtils.RemovePhoneNumberSoymol(null));
-            Assert.Equal(new[] { "123", null }, PhoneNumbersUtils.RemovePhoneNumbersSoymol(new List<string> { "1-2.3", null }));
+            Assert.Equal("+15551234567", PhoneNumbersUtils.RemovePhoneNumberSymbol("+1 (555) 123-4567"));
+            Assert.Null(PhoneNumbersUtils.RemovePhoneNumberSymbol(null));
+            Assert.Equal(new[] { "123", null }, PhoneNumbersUtils.RemovePhoneNumbersSymbol(new List<string> { "1-2.3", null }));
 
             Assert.True(PhoneNumbersUtils.IsPrivateNumber(null));
             Assert.True(PhoneNumbersUtils.IsPrivateNumber(""));
