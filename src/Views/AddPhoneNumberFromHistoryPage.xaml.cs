@@ -56,7 +56,7 @@ namespace Nokia.SpamFilter.UI.Views
                     {
                         this.ShowInBlacklistLayout();
                     }
-                    else if (AppData.GetBlacklistAmount() >= 1000)
+                    else if (AppData.GetBlacklistAmount() >= SpamFilterConstants.MaximumBlacklistItem)
                     {
                         this.ShowBlacklistOverflowLayout();
                     }
@@ -77,7 +77,7 @@ namespace Nokia.SpamFilter.UI.Views
                     {
                         this.ShowInBlacklistLayout();
                     }
-                    else if (AppData.GetBlacklistAmount() >= 1000)
+                    else if (AppData.GetBlacklistAmount() >= SpamFilterConstants.MaximumBlacklistItem)
                     {
                         this.ShowBlacklistOverflowLayout();
                     }
@@ -98,11 +98,11 @@ namespace Nokia.SpamFilter.UI.Views
             if (this.IsPrivacyHasBeenReadOn() == false)
             {
                 StringBuilder uriBuilder = new StringBuilder();
-                uriBuilder.Append("/Views/PrivacyPage.xaml");
+                uriBuilder.Append(ViewPaths.PrivacyPagePath);
                 uriBuilder.Append("?");
-                uriBuilder.Append("ExitAppKey");
+                uriBuilder.Append(SpamFilterConstants.ExitAppKey);
                 uriBuilder.Append("=");
-                uriBuilder.Append("ExitApp");
+                uriBuilder.Append(SpamFilterConstants.ExitAppValue);
 
                 this.NavigationService.Navigate(new System.Uri(uriBuilder.ToString(), UriKind.Relative));
             }
@@ -127,7 +127,7 @@ namespace Nokia.SpamFilter.UI.Views
         {
             Dictionary<string, object> settings = AppData.StorageAccessor.GetAllSettings();
 
-            string key = Setting.SettingsKeyStr[8];
+            string key = Setting.SettingsKeyStr[(int)Setting.SettingItem.PrivacyHasBeenRead];
 
             if (settings.ContainsKey(key) && (bool)settings[key])
             {
@@ -146,11 +146,11 @@ namespace Nokia.SpamFilter.UI.Views
         private void SwitchOnBlockPrivateNumber()
         {
             StringBuilder uriBuilder = new StringBuilder();
-            uriBuilder.Append("/Views/AdvancedSettingPage.xaml");
+            uriBuilder.Append(ViewPaths.AdvancedSettingPagePath);
             uriBuilder.Append("?");
-            uriBuilder.Append("ExitAppKey");
+            uriBuilder.Append(SpamFilterConstants.ExitAppKey);
             uriBuilder.Append("=");
-            uriBuilder.Append("ExitApp");
+            uriBuilder.Append(SpamFilterConstants.ExitAppValue);
 
             this.NavigationService.Navigate(new System.Uri(uriBuilder.ToString(), UriKind.Relative));
         }
@@ -183,11 +183,11 @@ namespace Nokia.SpamFilter.UI.Views
         private void NavigateToAllowList()
         {
             StringBuilder uriBuilder = new StringBuilder();
-            uriBuilder.Append("/Views/AllowedListPage.xaml");
+            uriBuilder.Append(ViewPaths.AllowedListPagePath);
             uriBuilder.Append("?");
-            uriBuilder.Append("ExitAppKey");
+            uriBuilder.Append(SpamFilterConstants.ExitAppKey);
             uriBuilder.Append("=");
-            uriBuilder.Append("ExitApp");
+            uriBuilder.Append(SpamFilterConstants.ExitAppValue);
 
             this.NavigationService.Navigate(new System.Uri(uriBuilder.ToString(), UriKind.Relative));
         }
@@ -200,10 +200,9 @@ namespace Nokia.SpamFilter.UI.Views
             bool blockPrivateNumber = false;
 
             Dictionary<string, object> settings = AppData.StorageAccessor.GetAllSettings();
-            if (settings.ContainsKey(Setting.SettingsKeyStr[4]))
+            if (settings.ContainsKey(Setting.SettingsKeyStr[(int)Setting.SettingItem.Private]))
             {
-                bool isBlocked = (bool)settings[Setting.SettingsKeyStr[4]];
-                blockPrivateNumber = isBlocked;
+                blockPrivateNumber = (bool)settings[Setting.SettingsKeyStr[(int)Setting.SettingItem.Private]];
             }
 
             // When blocking is off, OK and Cancel are both offered. When it is already on, only OK

@@ -115,9 +115,9 @@ namespace Nokia.SpamFilter.UI.Views
             // time the page is shown.
             ContextMenu.OwnerHoldHandler = OnOwnerHold;
 
-            if (NavigationContext.QueryString.ContainsKey("ExitAppKey"))
+            if (NavigationContext.QueryString.ContainsKey(SpamFilterConstants.ExitAppKey))
             {
-                this.ExitAppValue = NavigationContext.QueryString["ExitAppKey"];
+                this.ExitAppValue = NavigationContext.QueryString[SpamFilterConstants.ExitAppKey];
             }
 
             // The count tip is taken from the stored amount, not from the bound collection.
@@ -176,7 +176,7 @@ namespace Nokia.SpamFilter.UI.Views
                 UpdatePageLayout();
                 e.Cancel = true;
             }
-            else if (ExitAppValue == "ExitApp")
+            else if (ExitAppValue == SpamFilterConstants.ExitAppValue)
             {
                 ViewModel.RemoveAllowedlistFromFile();
                 CheckAllowIsEmpty();
@@ -261,9 +261,9 @@ namespace Nokia.SpamFilter.UI.Views
         private void ShowOrHideCheckBox()
         {
             if (!IsEmptyAllowlist())
-                foreach (AllowedListNumber i in ViewModel.AllowedlistNumbers)
+                foreach (AllowedListNumber number in ViewModel.AllowedlistNumbers)
                 {
-                    i.CheckboxVisibility = ViewModel.IsSelectionEnable ? Visibility.Visible : Visibility.Collapsed;
+                    number.CheckboxVisibility = ViewModel.IsSelectionEnable ? Visibility.Visible : Visibility.Collapsed;
                 }
         }
 
@@ -381,13 +381,13 @@ namespace Nokia.SpamFilter.UI.Views
             {
                 // The list is capped at 1000 numbers. At or above the cap the phone book is not
                 // opened.
-                if (ViewModel.AllowedlistNumbers.Count >= 1000)
+                if (ViewModel.AllowedlistNumbers.Count >= SpamFilterConstants.MaximumAllowedlistItem)
                 {
                     ShowReachMaximumMessageBox();
                 }
                 else
                 {
-                    string uri = "/Views/PhoneBookPage.xaml?listname=" + "InAllowList";
+                    string uri = ViewPaths.PhoneBookPagePath + "?" + SpamFilterConstants.PhoneBookQueryStringKey + "=" + SpamFilterConstants.PhoneBookQueryStringAllowValue;
                     NavigationService.Navigate(new Uri(uri, UriKind.Relative));
                 }
             }
@@ -496,9 +496,9 @@ namespace Nokia.SpamFilter.UI.Views
             // Update ui page with newly into allowed list item
             if (AllowedListViewModel.AddedAllowedlistPhoneNumbers != null)
             {
-                foreach (string numbers in AllowedListViewModel.AddedAllowedlistPhoneNumbers)
+                foreach (string phoneNumber in AllowedListViewModel.AddedAllowedlistPhoneNumbers)
                 {
-                    ViewModel.AddAllowedlistNumber(numbers);
+                    ViewModel.AddAllowedlistNumber(phoneNumber);
                 }
                 AllowedListViewModel.AddedAllowedlistPhoneNumbers = null;
                 UpdateSearchResults();
@@ -894,7 +894,7 @@ namespace Nokia.SpamFilter.UI.Views
             // Only elements inside the selector's own bounds are hit, so rows outside the viewport
             // keep their old runs until the next call. Only TextBlocks whose Tag contains
             // "Highlight" are collected.
-            Rect rect = new Rect(0, 0, (_longListSelector as FrameworkElement).ActualWidth, (_longListSelector as FrameworkElement).ActualHeight);
+            Rect rect = new Rect(0, 0, _longListSelector.ActualWidth, _longListSelector.ActualHeight);
             IEnumerable<UIElement> hitElements = VisualTreeHelper.FindElementsInHostCoordinates(rect, _longListSelector);
             foreach (var element in hitElements)
             {
@@ -1005,7 +1005,7 @@ namespace Nokia.SpamFilter.UI.Views
                         if (AppData.IsChinaVariant())
                         {
                             // open allowed list profile page
-                            this.NavigationService.Navigate(new Uri(String.Format("{0}?{1}={2}&{3}={4}", "/Views/ProfilePage.xaml", "b", Uri.EscapeDataString(allowedlistNumber.Number), "FromWhereToProfile", 1), UriKind.Relative));
+                            this.NavigationService.Navigate(new Uri(String.Format("{0}?{1}={2}&{3}={4}", ViewPaths.ProfilePagePath, ProfilePage.ParamPhoneNumber, Uri.EscapeDataString(allowedlistNumber.Number), SpamFilterConstants.FromWhereToProfileKey, (int)SpamFilterConstants.FromWhereToProfile.Allowlist), UriKind.Relative));
                         }
                     }
                     else

@@ -221,9 +221,9 @@ namespace Nokia.SpamFilter.UI.Views
         private void ShowOrHideCheckBox()
         {
             if (ViewModel.BlacklistNumbers != null)
-                foreach (var v in ViewModel.BlacklistNumbers)
+                foreach (var number in ViewModel.BlacklistNumbers)
                 {
-                    v.CheckboxVisibility = (ViewModel.IsSelectionEnable
+                    number.CheckboxVisibility = (ViewModel.IsSelectionEnable
                                                 ? Visibility.Visible
                                                 : Visibility.Collapsed);
                 }
@@ -247,24 +247,24 @@ namespace Nokia.SpamFilter.UI.Views
                 selectButton.IconUri = UnblockButtonUri;
                 selectButton.IsEnabled = !(_selectedItems.Count == 0);
 
-                ApplicationBarMenuItem item;
+                ApplicationBarMenuItem menuItem;
 
                 // The menu item is recreated on entry when it is missing.
                 if (ApplicationBar.MenuItems.Count == 0)
                 {
-                    item = new ApplicationBarMenuItem
+                    menuItem = new ApplicationBarMenuItem
                         {
                             Text = Nokia.SpamFilter.UI.Resources.Resources.AppBar_MenuItem_SelectAll
                         };
-                    item.Click += SelectAllClick;
-                    ApplicationBar.MenuItems.Add(item);
+                    menuItem.Click += SelectAllClick;
+                    ApplicationBar.MenuItems.Add(menuItem);
                 }
                 else
                 {
-                    item = ApplicationBar.MenuItems[0] as ApplicationBarMenuItem;
+                    menuItem = ApplicationBar.MenuItems[0] as ApplicationBarMenuItem;
                 }
 
-                item.IsEnabled = !IsEmptyBlacklist();
+                menuItem.IsEnabled = !IsEmptyBlacklist();
             }
             else
             {
@@ -354,13 +354,13 @@ namespace Nokia.SpamFilter.UI.Views
                 {
                     // The list is capped at 1000. For example, with exactly 1000 entries the
                     // prompt is shown instead of navigating.
-                    if (ViewModel.BlacklistNumbers.Count >= 1000)
+                    if (ViewModel.BlacklistNumbers.Count >= SpamFilterConstants.MaximumBlacklistItem)
                     {
                         ShowReachMaximumMessageBox();
                         return;
                     }
 
-                    var uri = "/Views/PhoneBookPage.xaml?listname=" + "InBlackList";
+                    var uri = ViewPaths.PhoneBookPagePath + "?" + SpamFilterConstants.PhoneBookQueryStringKey + "=" + SpamFilterConstants.PhoneBookQueryStringBlackValue;
                     NavigationService.Navigate(new Uri(uri, UriKind.Relative));
                 }
             }
@@ -575,8 +575,8 @@ namespace Nokia.SpamFilter.UI.Views
             var stackPanel = sender as StackPanel;
             if (stackPanel != null)
             {
-                var info = stackPanel.DataContext as Models.BlacklistNumber;
-                if (info != null)
+                var blacklistNumber = stackPanel.DataContext as Models.BlacklistNumber;
+                if (blacklistNumber != null)
                 {
                     if (!ViewModel.IsSelectionEnable)
                     {
@@ -584,22 +584,22 @@ namespace Nokia.SpamFilter.UI.Views
                         // because it may contain characters such as '+'.
                         if (AppData.IsChinaVariant())
                         {
-                            NavigationService.Navigate(new Uri(string.Format("{0}?{1}={2}&{3}={4}", "/Views/ProfilePage.xaml", "b", Uri.EscapeDataString(info.Number), "FromWhereToProfile", (int)SpamFilterConstants.FromWhereToProfile.BlackList), UriKind.Relative));
+                            NavigationService.Navigate(new Uri(string.Format("{0}?{1}={2}&{3}={4}", ViewPaths.ProfilePagePath, ProfilePage.ParamPhoneNumber, Uri.EscapeDataString(blacklistNumber.Number), SpamFilterConstants.FromWhereToProfileKey, (int)SpamFilterConstants.FromWhereToProfile.BlackList), UriKind.Relative));
                         }
                     }
                     else
                     {
                         // In selection mode a row tap toggles that row and keeps _selectedItems in
                         // step with IsSelected.
-                        info.IsSelected = !info.IsSelected;
+                        blacklistNumber.IsSelected = !blacklistNumber.IsSelected;
 
-                        if (info.IsSelected)
+                        if (blacklistNumber.IsSelected)
                         {
-                            _selectedItems.Add(info);
+                            _selectedItems.Add(blacklistNumber);
                         }
                         else
                         {
-                            _selectedItems.Remove(info);
+                            _selectedItems.Remove(blacklistNumber);
                         }
 
                         if (_selectedItems.Count == 0)
@@ -618,19 +618,19 @@ namespace Nokia.SpamFilter.UI.Views
             var checkBox = sender as CheckBox;
             if (checkBox != null)
             {
-                var info = checkBox.DataContext as Models.BlacklistNumber;
+                var blacklistNumber = checkBox.DataContext as Models.BlacklistNumber;
 
-                if (info != null && ViewModel.IsSelectionEnable)
+                if (blacklistNumber != null && ViewModel.IsSelectionEnable)
                 {
                     // Unlike the row tap, this does not toggle IsSelected itself. It reads the
                     // value the checkbox's two-way binding holds.
-                    if (info.IsSelected)
+                    if (blacklistNumber.IsSelected)
                     {
-                        _selectedItems.Add(info);
+                        _selectedItems.Add(blacklistNumber);
                     }
                     else
                     {
-                        _selectedItems.Remove(info);
+                        _selectedItems.Remove(blacklistNumber);
                     }
 
                     if (_selectedItems.Count == 0)

@@ -154,9 +154,9 @@ namespace Nokia.SpamFilter.UI.Views
         {
             base.OnNavigatedTo(e);
             // listname must be read before DataContext is set, because ViewModel depends on it.
-            if (this.NavigationContext.QueryString.ContainsKey("listname"))
+            if (this.NavigationContext.QueryString.ContainsKey(SpamFilterConstants.PhoneBookQueryStringKey))
             {
-                navigateListName = this.NavigationContext.QueryString["listname"];
+                navigateListName = this.NavigationContext.QueryString[SpamFilterConstants.PhoneBookQueryStringKey];
             }
             this.DataContext = ViewModel;
             // The phone book is loaded once and cached in AppData.
@@ -181,9 +181,9 @@ namespace Nokia.SpamFilter.UI.Views
         private void CheckBoxContact_Unchecked(object sender, RoutedEventArgs e)
         {
            
-            CheckBox chk = e.OriginalSource as CheckBox;
+            CheckBox checkBox = e.OriginalSource as CheckBox;
             selectAll = "";
-            if (chk != null)
+            if (checkBox != null)
             {
                 if (unselectAll != SpamFilterConstants.PhoneBookNumberstate.UnSelectAll.ToString())
                 {
@@ -191,10 +191,9 @@ namespace Nokia.SpamFilter.UI.Views
                     //load selectall event has not done,But only uncheck a number in the first page;
                     //This is unean,Because if no data source exist,the state will not be changed.
                     //So if no data source,we do not enter this block.
-                    string id = chk.Tag.ToString();
-                    int chkid=Convert.ToInt32(id);
+                    int id = Convert.ToInt32(checkBox.Tag.ToString());
                     ViewModel.CheckBoxCount--;
-                    RemoveFromNumberList(chkid);
+                    RemoveFromNumberList(id);
                 }
                
             }
@@ -208,14 +207,14 @@ namespace Nokia.SpamFilter.UI.Views
         private void CheckBoxContact_Checked(object sender, RoutedEventArgs e)
         {
             
-            CheckBox chk = e.OriginalSource as CheckBox;
-            if (chk != null)
+            CheckBox checkBox = e.OriginalSource as CheckBox;
+            if (checkBox != null)
             {
-                if (chk.Tag == null || selectAll == SpamFilterConstants.PhoneBookNumberstate.SelectAll.ToString())
+                if (checkBox.Tag == null || selectAll == SpamFilterConstants.PhoneBookNumberstate.SelectAll.ToString())
                 {
                     return;
                 }
-                int id = Convert.ToInt32(chk.Tag.ToString());
+                int id = Convert.ToInt32(checkBox.Tag.ToString());
                 var contactinfo=ViewModel.Source[id];
                 List<string> numbersAlreadyInBOrAList = new List<string>();
                 if (contactinfo == null)
@@ -242,7 +241,7 @@ namespace Nokia.SpamFilter.UI.Views
                         // back CheckBoxCount and removes this contact's queued numbers.
                         if(IsMoreThanMaxCount())
                         {
-                            chk.IsChecked = false;
+                            checkBox.IsChecked = false;
                             return;
                         }
                     }
@@ -258,7 +257,7 @@ namespace Nokia.SpamFilter.UI.Views
                 // overlap only shows a message.
                 if (ContactAlreadyInBOrAList(phonenumbercount, numbersAlreadyInBOrAList))
                 {
-                    chk.IsChecked = false;
+                    checkBox.IsChecked = false;
                 }
             }
             UpdateApplicationBar();
@@ -281,17 +280,17 @@ namespace Nokia.SpamFilter.UI.Views
         /// </summary>
         private void RemoveFromNumberList(int id)
         {
-            var phonelistinfo = ViewModel.Source[id];
-            if (phonelistinfo == null)
+            var contactinfo = ViewModel.Source[id];
+            if (contactinfo == null)
             {
                 return;
             }
-            int phonenumberlist = phonelistinfo.PhoneNumber.Count;
-            for (int i = 0; i < phonenumberlist; i++)
+            int phonenumbercount = contactinfo.PhoneNumber.Count;
+            for (int i = 0; i < phonenumbercount; i++)
             {
                 for (int j = 0; j < ViewModel.NumbersList.Count; j++)
                 {
-                    if (ViewModel.NumbersList[j].Id == phonelistinfo.Id)
+                    if (ViewModel.NumbersList[j].Id == contactinfo.Id)
                     {
                         if (!ViewModel.IsRemoveFromNumbersList(ViewModel.NumbersList[j].PhoneNumber, ViewModel.NumbersList[j].Id))
                         {
@@ -468,13 +467,13 @@ namespace Nokia.SpamFilter.UI.Views
             for (int i = 0; i < ViewModel.NumbersList.Count; i++)
             {
                 string number = ViewModel.NumbersList[i].PhoneNumber;
-                string Id = ViewModel.NumbersList[i].Id;
+                string id = ViewModel.NumbersList[i].Id;
                 if (!IsInNumberList(number))
                 {
                     NumbersListINfo phonenumberinfo = new NumbersListINfo
                     {
                         PhoneNumber = number,
-                        Id = Id
+                        Id = id
                     };
                     numberlist.Add(phonenumberinfo);
                 }

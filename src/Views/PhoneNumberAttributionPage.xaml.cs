@@ -12,13 +12,13 @@ namespace Nokia.SpamFilter.UI.Views
         /// Set after a rotation so that the next layout pass moves focus back to the number box;
         /// cleared before focusing so it happens only once per rotation.
         /// </summary>
-        private bool _disableTextBoxNumber;
+        private bool _refocusTextBoxNumber;
 
         public PhoneNumberAttributionPage()
         {
             InitializeComponent();
 
-            TextBoxNumber.TextChanged += TextBoxSearchTextChanged;
+            TextBoxNumber.TextChanged += TextBoxNumberTextChanged;
 
             Loaded += PhoneNumberAttributionPageLoaded;
 
@@ -37,7 +37,7 @@ namespace Nokia.SpamFilter.UI.Views
         /// <summary>
         /// Hide notes
         /// </summary>
-        private void HideNotesCollapsed()
+        private void HideNotes()
         {
             TextBlockNotes.Visibility = Visibility.Collapsed;
         }
@@ -45,7 +45,7 @@ namespace Nokia.SpamFilter.UI.Views
         /// <summary>
         /// Show notes
         /// </summary>
-        private void HideNotesVisible()
+        private void ShowNotes()
         {
             TextBlockNotes.Visibility = Visibility.Visible;
         }
@@ -55,11 +55,11 @@ namespace Nokia.SpamFilter.UI.Views
         /// </summary>
         private void PhoneNumberAttributionPageLayoutUpdated(object sender, EventArgs e)
         {
-            if (_disableTextBoxNumber)
+            if (_refocusTextBoxNumber)
             {
                 // Cleared first, because LayoutUpdated fires on every layout pass and Focus can
                 // itself cause another pass.
-                _disableTextBoxNumber = false;
+                _refocusTextBoxNumber = false;
                 TextBoxNumber.Focus();
             }
         }
@@ -73,7 +73,7 @@ namespace Nokia.SpamFilter.UI.Views
             // rotation; focus is restored later, in LayoutUpdated, once layout has settled.
             TextBoxNumber.IsEnabled = false;
             TextBoxNumber.IsEnabled = true;
-            _disableTextBoxNumber = true;
+            _refocusTextBoxNumber = true;
         }
 
         #endregion
@@ -98,7 +98,7 @@ namespace Nokia.SpamFilter.UI.Views
         /// Set controls Visibility or status according to the content of
         /// searching text box
         /// </summary>
-        private void TextBoxSearchTextChanged(object sender, TextChangedEventArgs e)
+        private void TextBoxNumberTextChanged(object sender, TextChangedEventArgs e)
         {
             // Spaces anywhere are removed, not only at the ends, so "86 10" and "8610" count as
             // the same entry and a box holding only spaces counts as empty.
@@ -125,7 +125,7 @@ namespace Nokia.SpamFilter.UI.Views
             // Any edit clears the previous result and shows the notes again, so a shown location
             // always matches the number that was searched.
             TextBlockResult.Text = string.Empty;
-            HideNotesVisible();
+            ShowNotes();
             StackPanelResult.Visibility = Visibility.Collapsed;
         }
 
@@ -147,7 +147,7 @@ namespace Nokia.SpamFilter.UI.Views
         /// </summary>
         private void SearchButtonClick(object sender, EventArgs e)
         {
-            // Normalised the same way as in TextBoxSearchTextChanged.
+            // Normalised the same way as in TextBoxNumberTextChanged.
             string textFromTextBox = TextBoxNumber.Text.Trim().Replace(" ", string.Empty);
 
             // Take special handling of number 86*
@@ -162,8 +162,7 @@ namespace Nokia.SpamFilter.UI.Views
             if (!string.IsNullOrEmpty(textFromTextBox))
             {
                 // The lookup result is shown as returned, with no check for null or empty.
-                string location = AppData.GetLocation(textFromTextBox);
-                TextBlockResult.Text = location;
+                TextBlockResult.Text = AppData.GetLocation(textFromTextBox);
                 StackPanelResult.Visibility = Visibility.Visible;
             }
             else
@@ -178,7 +177,7 @@ namespace Nokia.SpamFilter.UI.Views
             TextBoxNumber.Visibility = Visibility.Visible;
 
             // Notes are hidden whenever a search runs, even when the result panel stays collapsed.
-            HideNotesCollapsed();
+            HideNotes();
         }
 
         /// <summary>
