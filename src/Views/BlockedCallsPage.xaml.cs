@@ -101,7 +101,7 @@ namespace Nokia.SpamFilter.UI.Views
             var uri = Uri.UnescapeDataString(this.NavigationService.CurrentSource.OriginalString);
             // A launch from the protocol URI marks the page so the back key returns to MainPage
             // instead of leaving the app.
-            if (uri.Contains("nokiaspamfilter:BlockedCall"))
+            if (uri.Contains(SpamFilterConstants.BlockedCallExternalUri))
             {
                 _navigatedFromOBA = true;
             }
@@ -123,10 +123,9 @@ namespace Nokia.SpamFilter.UI.Views
             var infoSettings = AppData.StorageAccessor.GetAllSettings();
             // The private-number setting is read only when present; otherwise _enablePrivate keeps
             // its previous value, false on a new page.
-            if (infoSettings.ContainsKey(Setting.SettingsKeyStr[4]))
+            if (infoSettings.ContainsKey(Setting.SettingsKeyStr[(int)Setting.SettingItem.Private]))
             {
-                bool enablePrivate = (bool)infoSettings[Setting.SettingsKeyStr[4]];
-                _enablePrivate = enablePrivate;
+                _enablePrivate = (bool)infoSettings[Setting.SettingsKeyStr[(int)Setting.SettingItem.Private]];
             }
             TiltEffect.CanBeginTiltEffect = this.CanBeginTiltEffect;
 
@@ -212,7 +211,7 @@ namespace Nokia.SpamFilter.UI.Views
             {
                 this._navigatedFromOBA = false;
                 e.Cancel = true;
-                base.NavigationService.Navigate(new Uri("/Views/MainPage.xaml", UriKind.Relative));
+                base.NavigationService.Navigate(new Uri(ViewPaths.MainPagePath, UriKind.Relative));
             }
         }
 
@@ -289,7 +288,7 @@ namespace Nokia.SpamFilter.UI.Views
                 AppResources.Prompt_Notes_UnblockPrivateNumer_FromBlockedCall,
                  AppResources.Prompt_Title_UnblockPrivateNumer_FromBlockedCall, MessageBoxButton.OKCancel))
             {
-                this.NavigationService.Navigate(new Uri("/Views/AdvancedSettingPage.xaml", UriKind.Relative));
+                this.NavigationService.Navigate(new Uri(ViewPaths.AdvancedSettingPagePath, UriKind.Relative));
             }
         }
 
@@ -299,7 +298,7 @@ namespace Nokia.SpamFilter.UI.Views
                     AppResources.Prompt_Notes_BlockPrivateNumer_FromHistory,
                     AppResources.Prompt_Title_BlockPrivateNumer_FromHistory, MessageBoxButton.OKCancel))
             {
-                this.NavigationService.Navigate(new Uri("/Views/AdvancedSettingPage.xaml", UriKind.Relative));
+                this.NavigationService.Navigate(new Uri(ViewPaths.AdvancedSettingPagePath, UriKind.Relative));
             }
         }
 
@@ -348,12 +347,12 @@ namespace Nokia.SpamFilter.UI.Views
             if (SpamFilterFeatureManager.IsFeatureSupported(SpamFilterFeature.SecondaryTile))
             {
                 // A page can have only one tile, so pinning is disabled once it exists.
-                this.PinButton.IsEnabled = !AppData.LiveTileExists("/Views/BlockedCallsPage.xaml");
+                this.PinButton.IsEnabled = !AppData.LiveTileExists(AppData.LiveTileUriCall);
             }
 
             // The delete-all item is always the first menu item, added in BuildApplicationBar.
-            var item = this.ApplicationBar.MenuItems[0] as ApplicationBarMenuItem;
-            item.IsEnabled = this.ViewModel.BlockedCalls.Count != 0;
+            var deleteAllMenuItem = this.ApplicationBar.MenuItems[0] as ApplicationBarMenuItem;
+            deleteAllMenuItem.IsEnabled = this.ViewModel.BlockedCalls.Count != 0;
         }
 
         private void PinToStartClick(object sender, EventArgs e)
@@ -386,9 +385,9 @@ namespace Nokia.SpamFilter.UI.Views
                     {
                         // The number is escaped so characters like '+' survive the query string;
                         // FromWhereToProfile=2 is passed as is.
-                        base.NavigationService.Navigate(new Uri(string.Format("{0}?{1}={2}&{3}={4}&{5}={6}", @"/Views/ProfilePage.xaml",
-                            "b", Uri.EscapeDataString(blockedCall.MobileNumber.Number), "bd", blockedCall.DisplayBlockedDateTimeString,
-                            "FromWhereToProfile", 2), UriKind.Relative));
+                        base.NavigationService.Navigate(new Uri(string.Format("{0}?{1}={2}&{3}={4}&{5}={6}", ViewPaths.ProfilePagePath,
+                            ProfilePage.ParamPhoneNumber, Uri.EscapeDataString(blockedCall.MobileNumber.Number), ProfilePage.ParamBlockedDateTime, blockedCall.DisplayBlockedDateTimeString,
+                            SpamFilterConstants.FromWhereToProfileKey, (int)SpamFilterConstants.FromWhereToProfile.BlockCallList), UriKind.Relative));
                     }
                 }
             }
@@ -466,14 +465,14 @@ namespace Nokia.SpamFilter.UI.Views
                     {
                         if (MessageBoxResult.OK == MessageBox.Show("Allowlist_Removed", "Allowlist_Removed", MessageBoxButton.OKCancel))
                         {
-                            this.NavigationService.Navigate(new Uri("/Views/AllowedListPage.xaml", UriKind.Relative));
+                            this.NavigationService.Navigate(new Uri(ViewPaths.AllowedListPagePath, UriKind.Relative));
                         }
                     }
                     else
                     {
                         // The blacklist holds at most 1000 numbers; at the limit nothing is added
                         // and a message is shown.
-                        if (this._blackListCount >= 1000)
+                        if (this._blackListCount >= SpamFilterConstants.MaximumBlacklistItem)
                         {
                             this.ShowBlacklistMoreThanMax();
                             return;
@@ -495,13 +494,13 @@ namespace Nokia.SpamFilter.UI.Views
 
         private void OnOwnerHold(object sender, System.Windows.Input.GestureEventArgs e)
         {
-            var sendingSender = sender as HyperlinkButton;
-            if (sendingSender != null)
+            var hyperlinkButton = sender as HyperlinkButton;
+            if (hyperlinkButton != null)
             {
                 // Hold fires before the context menu opens, so the tapped call is recorded here
                 // for the menu handlers; the blacklist flag is refreshed because it may have
                 // changed since the list loaded.
-                this._tappedBlockedCall = sendingSender.DataContext as BlockedCall;
+                this._tappedBlockedCall = hyperlinkButton.DataContext as BlockedCall;
                 this._tappedBlockedCall.MobileNumber.InBlacklist =
                     ViewModel.InBlacklist(this._tappedBlockedCall.MobileNumber.Number);
             }
@@ -509,12 +508,12 @@ namespace Nokia.SpamFilter.UI.Views
 
         private void ContextMenuOpened(object sender, RoutedEventArgs e)
         {
-            var sendingSender = sender as ContextMenu;
-            if (sendingSender != null)
+            var contextMenu = sender as ContextMenu;
+            if (contextMenu != null)
             {
-                this._contextMenu = sendingSender;
+                this._contextMenu = contextMenu;
                 // The toggle is always the second item of the context menu, after "delete".
-                var toggleItem = sendingSender.Items[1] as MenuItem;
+                var toggleItem = contextMenu.Items[1] as MenuItem;
                 if (toggleItem != null)
                 {
                     if (this._tappedBlockedCall != null)

@@ -23,8 +23,7 @@ namespace Nokia.SpamFilter.UI.Views
     public partial class BlockedMessagesInThreadPage : BasePhoneApplicationPage
     {
         /// <summary>
-        /// Query-string key for the sender's number. OnNavigatedTo reads the literal "pn", so the
-        /// two must stay equal.
+        /// Query-string key for the sender's number.
         /// </summary>
         public const string ParamPhoneNumber = "pn";
 
@@ -81,21 +80,20 @@ namespace Nokia.SpamFilter.UI.Views
             base.OnNavigatedTo(e);
             // A key that is present but empty becomes a fixed fallback number, so the later
             // empty-string guards pass. A missing key leaves the field null.
-            if (base.NavigationContext.QueryString.TryGetValue("pn", out this._phoneNumber) && string.IsNullOrEmpty(this._phoneNumber))
+            if (base.NavigationContext.QueryString.TryGetValue(ParamPhoneNumber, out this._phoneNumber) && string.IsNullOrEmpty(this._phoneNumber))
             {
-                this._phoneNumber = "00000000000";
+                this._phoneNumber = SpamFilterConstants.EmptyPhoneNumber;
             }
-            if (base.NavigationContext.QueryString.TryGetValue("id", out this._smsId) && string.IsNullOrEmpty(this._smsId))
+            if (base.NavigationContext.QueryString.TryGetValue(ParamSMSId, out this._smsId) && string.IsNullOrEmpty(this._smsId))
             {
                 this._smsId = "00000000000";
             }
             Dictionary<string, object> allSettings = AppData.StorageAccessor.GetAllSettings();
             // If the setting is absent, _enablePrivate keeps its earlier value, which starts as
             // false.
-            if (allSettings.ContainsKey(Setting.SettingsKeyStr[4]))
+            if (allSettings.ContainsKey(Setting.SettingsKeyStr[(int)Setting.SettingItem.Private]))
             {
-                bool flag = (bool)allSettings[Setting.SettingsKeyStr[4]];
-                this._enablePrivate = flag;
+                this._enablePrivate = (bool)allSettings[Setting.SettingsKeyStr[(int)Setting.SettingItem.Private]];
             }
             // When contacts are not cached yet, Show runs later from ContactsSearchCompleted.
             // Without that, the title could not use the contact name.
@@ -143,9 +141,7 @@ namespace Nokia.SpamFilter.UI.Views
             if (!this.ViewModel.IsDataLoaded)
             {
                 this.ViewModel.LoadData(this._phoneNumber, this._smsId);
-                ItemsControl listBoxBlockedThread = this.ListBoxBlockedThread;
-                VirtualizedDataSource<BlockedMessage> virtualizedDataSource = new VirtualizedDataSource<BlockedMessage>(this.ViewModel.BlockedMessages);
-                listBoxBlockedThread.ItemsSource = virtualizedDataSource;
+                this.ListBoxBlockedThread.ItemsSource = new VirtualizedDataSource<BlockedMessage>(this.ViewModel.BlockedMessages);
             }
         }
 
@@ -174,18 +170,18 @@ namespace Nokia.SpamFilter.UI.Views
             base.ApplicationBar.IsVisible = true;
             if (isPrivate)
             {
-                ApplicationBarIconButton item = base.ApplicationBar.Buttons[0] as ApplicationBarIconButton;
+                ApplicationBarIconButton applicationBarIconButton = base.ApplicationBar.Buttons[0] as ApplicationBarIconButton;
                 // Private numbers have no per-number state; the label follows the global
                 // private-blocking setting.
                 if (this._enablePrivate)
                 {
-                    item.Text = Nokia.SpamFilter.UI.Resources.Resources.AppBar_Button_UnBlocked;
-                    item.IconUri = UnblockButtonUri;
+                    applicationBarIconButton.Text = Nokia.SpamFilter.UI.Resources.Resources.AppBar_Button_UnBlocked;
+                    applicationBarIconButton.IconUri = UnblockButtonUri;
                 }
                 else
                 {
-                    item.Text = Nokia.SpamFilter.UI.Resources.Resources.AppBar_Button_Blocked;
-                    item.IconUri = BlockButtonUri;
+                    applicationBarIconButton.Text = Nokia.SpamFilter.UI.Resources.Resources.AppBar_Button_Blocked;
+                    applicationBarIconButton.IconUri = BlockButtonUri;
                 }
             }
             else
@@ -360,13 +356,10 @@ namespace Nokia.SpamFilter.UI.Views
 
         private void TrustNumber()
         {
-            BlockedMessagesInTheadViewModel viewModel;
             if (!string.IsNullOrEmpty(this._phoneNumber))
             {
-                viewModel = this.ViewModel;
-                string str = this._phoneNumber;
                 // The flag and toast change only when the view model reports success.
-                if (viewModel.TrustPhoneNumber(str))
+                if (this.ViewModel.TrustPhoneNumber(this._phoneNumber))
                 {
                     this._inWhitelist = true;
                     this.ShowToast(Nokia.SpamFilter.UI.Resources.Resources.Notification_Text_Trusted);
@@ -409,7 +402,7 @@ namespace Nokia.SpamFilter.UI.Views
         {
             if (MessageBoxResult.OK == MessageBox.Show(Nokia.SpamFilter.UI.Resources.Resources.Prompt_Notes_UnblockPrivateNumer_FromBlockedCall, Nokia.SpamFilter.UI.Resources.Resources.Prompt_Title_UnblockPrivateNumer_FromBlockedCall, MessageBoxButton.OKCancel))
             {
-                base.NavigationService.Navigate(new Uri("/Views/AdvancedSettingPage.xaml", UriKind.Relative));
+                base.NavigationService.Navigate(new Uri(ViewPaths.AdvancedSettingPagePath, UriKind.Relative));
             }
         }
 
@@ -417,7 +410,7 @@ namespace Nokia.SpamFilter.UI.Views
         {
             if (MessageBoxResult.OK == MessageBox.Show(Nokia.SpamFilter.UI.Resources.Resources.Prompt_Notes_BlockPrivateNumer_FromHistory, Nokia.SpamFilter.UI.Resources.Resources.Prompt_Title_BlockPrivateNumer_FromHistory, MessageBoxButton.OKCancel))
             {
-                base.NavigationService.Navigate(new Uri("/Views/AdvancedSettingPage.xaml", UriKind.Relative));
+                base.NavigationService.Navigate(new Uri(ViewPaths.AdvancedSettingPagePath, UriKind.Relative));
             }
         }
 
@@ -428,8 +421,7 @@ namespace Nokia.SpamFilter.UI.Views
                 return;
             }
             // Count is taken before deletion. A count of 1 means this delete empties the thread.
-            int count = this.ViewModel.BlockedMessages.Count;
-            if (count == 1)
+            if (this.ViewModel.BlockedMessages.Count == 1)
             {
                 // The thread list removes the thread by number, or by message id for private
                 // numbers.
@@ -448,9 +440,7 @@ namespace Nokia.SpamFilter.UI.Views
                 base.NavigationService.GoBack();
             }
             // A fresh data source is bound so the list reflects the deletion.
-            ItemsControl listBoxBlockedThread = this.ListBoxBlockedThread;
-            VirtualizedDataSource<BlockedMessage> virtualizedDataSource = new VirtualizedDataSource<BlockedMessage>(this.ViewModel.BlockedMessages);
-            listBoxBlockedThread.ItemsSource = virtualizedDataSource;
+            this.ListBoxBlockedThread.ItemsSource = new VirtualizedDataSource<BlockedMessage>(this.ViewModel.BlockedMessages);
         }
 
         private void DeleteThread()
@@ -511,11 +501,9 @@ namespace Nokia.SpamFilter.UI.Views
                 StackPanel parent = textBlock.Parent as StackPanel;
                 if (parent != null)
                 {
-                    object parent1 = parent.Parent;
-                    StackPanel stackPanel = parent1 as StackPanel;
                     // The panel two levels above the text is registered as the held element for
                     // the context menu.
-                    ContextMenu.OnHoldUIElement = stackPanel;
+                    ContextMenu.OnHoldUIElement = parent.Parent as StackPanel;
                 }
                 BlockedMessage dataContext = textBlock.DataContext as BlockedMessage;
                 // If the data context is not a BlockedMessage, the previously tapped message stays
@@ -573,11 +561,11 @@ namespace Nokia.SpamFilter.UI.Views
         {
             // No profile for "private" or "unknown" numbers, or when the ThreadView feature is
             // off.
-            if (!this._phoneNumber.Equals("private", StringComparison.OrdinalIgnoreCase) && !this._phoneNumber.Equals("unknown", StringComparison.OrdinalIgnoreCase) && SpamFilterFeatureManager.IsFeatureSupported(SpamFilterFeature.ThreadView))
+            if (!this._phoneNumber.Equals(SpamFilterConstants.PrivateNumber, StringComparison.OrdinalIgnoreCase) && !this._phoneNumber.Equals(SpamFilterConstants.UnknownNumber, StringComparison.OrdinalIgnoreCase) && SpamFilterFeatureManager.IsFeatureSupported(SpamFilterFeature.ThreadView))
             {
                 // The number is escaped. For "+123" the target is
                 // "/Views/ProfilePage.xaml?b=%2B123&FromWhereToProfile=3".
-                base.NavigationService.Navigate(new Uri(string.Format("{0}?{1}={2}&{3}={4}", new object[] { "/Views/ProfilePage.xaml", "b", Uri.EscapeDataString(this._phoneNumber), "FromWhereToProfile", 3 }), UriKind.Relative));
+                base.NavigationService.Navigate(new Uri(string.Format("{0}?{1}={2}&{3}={4}", new object[] { ViewPaths.ProfilePagePath, ProfilePage.ParamPhoneNumber, Uri.EscapeDataString(this._phoneNumber), SpamFilterConstants.FromWhereToProfileKey, (int)SpamFilterConstants.FromWhereToProfile.BlockMsgList }), UriKind.Relative));
             }
         }
     }

@@ -104,7 +104,7 @@ namespace Nokia.SpamFilter.UI.Views
             // The query is unescaped first so that an encoded activation URI still matches the
             // plain marker text.
             string source = Uri.UnescapeDataString(NavigationService.CurrentSource.OriginalString);
-            if (source.Contains("nokiaspamfilter:BlockedMessage"))
+            if (source.Contains(SpamFilterConstants.BlockedMessageExternalUri))
                 _navigatedFromOBA = true;
 
             UpdateApplicationBar();
@@ -122,13 +122,13 @@ namespace Nokia.SpamFilter.UI.Views
             // The private-number blocking flag keeps its previous value when the setting key is
             // absent. Both branches below assign the stored value unchanged.
             Dictionary<string, object> allSettings = AppData.StorageAccessor.GetAllSettings();
-            if (allSettings.ContainsKey(Setting.SettingsKeyStr[4]))
+            if (allSettings.ContainsKey(Setting.SettingsKeyStr[(int)Setting.SettingItem.Private]))
             {
-                bool b;
-                if ((b = (bool)allSettings[Setting.SettingsKeyStr[4]]) == true)
-                    _enablePrivate = b;
+                bool enablePrivate;
+                if ((enablePrivate = (bool)allSettings[Setting.SettingsKeyStr[(int)Setting.SettingItem.Private]]) == true)
+                    _enablePrivate = enablePrivate;
                 else
-                    _enablePrivate = b;
+                    _enablePrivate = enablePrivate;
             }
 
             // Set the event handler of the context menu.
@@ -216,7 +216,7 @@ namespace Nokia.SpamFilter.UI.Views
             {
                 _navigatedFromOBA = false;
                 e.Cancel = true;
-                NavigationService.Navigate(new System.Uri("/Views/MainPage.xaml", System.UriKind.Relative));
+                NavigationService.Navigate(new System.Uri(ViewPaths.MainPagePath, System.UriKind.Relative));
             }
         }
 
@@ -415,7 +415,7 @@ namespace Nokia.SpamFilter.UI.Views
                       AppResources.Prompt_Title_UnblockPrivateNumer_FromBlockedCall, MessageBoxButton.OKCancel);
             if (MessageBoxResult.OK == msgboxResult)
             {
-                NavigationService.Navigate(new Uri("/Views/AdvancedSettingPage.xaml", UriKind.Relative));
+                NavigationService.Navigate(new Uri(ViewPaths.AdvancedSettingPagePath, UriKind.Relative));
             }
         }
 
@@ -425,7 +425,7 @@ namespace Nokia.SpamFilter.UI.Views
                 AppResources.Prompt_Title_BlockPrivateNumer_FromHistory, MessageBoxButton.OKCancel);
             if (MessageBoxResult.OK == msgboxResult)
             {
-                NavigationService.Navigate(new Uri("/Views/AdvancedSettingPage.xaml", UriKind.Relative));
+                NavigationService.Navigate(new Uri(ViewPaths.AdvancedSettingPagePath, UriKind.Relative));
             }
         }
 
@@ -470,7 +470,7 @@ namespace Nokia.SpamFilter.UI.Views
                     }
                     // The thread page receives the number as "pn" and the item id as "id", which
                     // builds a URI like ".../BlockedMessagesInThreadPage.xaml?pn=123&id=7".
-                    NavigationService.Navigate(new Uri(String.Format("{0}?{1}={2}&{3}={4}", "/Views/BlockedMessagesInThreadPage.xaml", "pn", bm.MobileNumber.Number, "id", bm.Id), UriKind.Relative));
+                    NavigationService.Navigate(new Uri(String.Format("{0}?{1}={2}&{3}={4}", ViewPaths.BlockedMessagesInThreadPagePath, BlockedMessagesInThreadPage.ParamPhoneNumber, bm.MobileNumber.Number, BlockedMessagesInThreadPage.ParamSMSId, bm.Id), UriKind.Relative));
                 }
             }
         }
@@ -619,7 +619,7 @@ namespace Nokia.SpamFilter.UI.Views
                 if (AppData.InAllowlist(_tappedBlockedMessage.MobileNumber.Number))
                 {
                     if (MessageBoxResult.OK == MessageBox.Show("Allowlist_Removed", "Allowlist_Removed", MessageBoxButton.OKCancel))
-                        NavigationService.Navigate(new Uri("/Views/AllowedListPage.xaml", UriKind.Relative));
+                        NavigationService.Navigate(new Uri(ViewPaths.AllowedListPagePath, UriKind.Relative));
                     return;
                 }
                 BlockPhoneNumber();
@@ -678,10 +678,9 @@ namespace Nokia.SpamFilter.UI.Views
         {
             if (SpamFilterFeatureManager.IsFeatureSupported(SpamFilterFeature.BlockedListPinToStart))
             {
-                ApplicationBarIconButton PinActivity = PinButton;
                 // The pin button is turned off once a tile for this page exists, so the page
                 // cannot be pinned twice.
-                PinActivity.IsEnabled = !AppData.LiveTileExists("/Views/BlockedThreadsPage.xaml");
+                PinButton.IsEnabled = !AppData.LiveTileExists(AppData.LiveTileUriSMS);
             }
             // Delete all button
             ApplicationBarMenuItem appbarDelete = ApplicationBar.MenuItems[0] as ApplicationBarMenuItem;

@@ -109,7 +109,7 @@ namespace Nokia.SpamFilter.UI.Views
             if (!string.IsNullOrEmpty(_callerPhoneNumber))
             {
                 StringBuilder url = new StringBuilder();
-                url.Append("/Views/AddPhoneNumberFromHistoryPage.xaml?");
+                url.Append(ViewPaths.HandleAddingPhoneNumberFromCallLogsPagePath);
                 url.Append(CallerPhoneNumber);
                 url.Append("=");
                 // The number is appended to the query without escaping. A value holding '&' or '#'
@@ -135,18 +135,18 @@ namespace Nokia.SpamFilter.UI.Views
 
                 // Only one back entry is removed, even if several entries match. This works when
                 // the matching entry is the most recent one.
-                bool iscfbcfsms = false;
+                bool isFromBlockedCallOrMessage = false;
                 //remove cfbcfsms BackStack
                 foreach (System.Windows.Navigation.JournalEntry item in NavigationService.BackStack)
                 {
                     string uriStr = Uri.UnescapeDataString(item.Source.OriginalString);
-                    if (uriStr.Contains("nokiaspamfilter:BlockedCall") || uriStr.Contains("nokiaspamfilter:BlockedMessage"))
+                    if (uriStr.Contains(SpamFilterConstants.BlockedCallExternalUri) || uriStr.Contains(SpamFilterConstants.BlockedMessageExternalUri))
                     {
-                        iscfbcfsms = true;
+                        isFromBlockedCallOrMessage = true;
                         break;
                     }
                 }
-                if (iscfbcfsms)
+                if (isFromBlockedCallOrMessage)
                 {
                     NavigationService.RemoveBackEntry();
                 }
@@ -198,17 +198,17 @@ namespace Nokia.SpamFilter.UI.Views
                         (bool) allSettings[Setting.SettingsKeyStr[(int) Setting.SettingItem.PrivacyHasBeenRead]];
                     if (!_privacyHasBeenRead)
                     {
-                        NavigationService.Navigate(new Uri("/Views/PrivacyPage.xaml", UriKind.Relative));
+                        NavigationService.Navigate(new Uri(ViewPaths.PrivacyPagePath, UriKind.Relative));
                     }
                 }
                 else
                 {
                     SetDefaultSettings();
-                    NavigationService.Navigate(new Uri("/Views/PrivacyPage.xaml", UriKind.Relative));
+                    NavigationService.Navigate(new Uri(ViewPaths.PrivacyPagePath, UriKind.Relative));
                 }
 
                 //Live Tile Checkbox has checked or not
-                ReadCheckBoxStatues();
+                ReadCheckBoxStatus();
 
                 ViewModel.ReadCountStutas();
                 //Set ToggleSwitch IsEnable property
@@ -256,20 +256,19 @@ namespace Nokia.SpamFilter.UI.Views
         /// If the key is missing, _checkBoxHasBeenChecked keeps its previous value instead of being
         /// reset to false.
         /// </summary>
-        private void ReadCheckBoxStatues()
+        private void ReadCheckBoxStatus()
         {
             Dictionary<string, object> allSettings = AppData.StorageAccessor.GetAllSettings();
             if (allSettings.ContainsKey(Setting.SettingsKeyStr[(int)Setting.SettingItem.LiveTileCheckBox]))
             {
-                bool enableLiveTile =
+                _checkBoxHasBeenChecked =
                     (bool)allSettings[Setting.SettingsKeyStr[(int)Setting.SettingItem.LiveTileCheckBox]];
-                _checkBoxHasBeenChecked = enableLiveTile;
             }
         }
 
         private void LiveTileCheck()
         {
-            ReadCheckBoxStatues();
+            ReadCheckBoxStatus();
             if (_checkBoxHasBeenChecked == false)
             {
                 AppData.IsAnyLiveTileCreate();
@@ -278,7 +277,7 @@ namespace Nokia.SpamFilter.UI.Views
 
         private void GoToAdvancedPage()
         {
-            NavigationService.Navigate(new Uri("/Views/AdvancedSettingPage.xaml", UriKind.Relative));
+            NavigationService.Navigate(new Uri(ViewPaths.AdvancedSettingPagePath, UriKind.Relative));
         }
 
         /// <summary>
@@ -366,7 +365,7 @@ namespace Nokia.SpamFilter.UI.Views
 
         private void ButtonAllowNumberlistTap(object sender, System.Windows.Input.GestureEventArgs e)
         {
-            NavigationService.Navigate(new Uri("/Views/AllowedListPage.xaml", UriKind.Relative));
+            NavigationService.Navigate(new Uri(ViewPaths.AllowedListPagePath, UriKind.Relative));
         }
 
         /// <summary>
@@ -394,22 +393,22 @@ namespace Nokia.SpamFilter.UI.Views
 
         private void ButtonBlockedCallsTap(object sender, System.Windows.Input.GestureEventArgs e)
         {
-            NavigationService.Navigate(new Uri("/Views/BlockedCallsPage.xaml", UriKind.Relative));
+            NavigationService.Navigate(new Uri(ViewPaths.BlockedCallsPagePath, UriKind.Relative));
         }
 
         private void ButtonBlockedMesagesTap(object sender, System.Windows.Input.GestureEventArgs e)
         {
-            NavigationService.Navigate(new Uri("/Views/BlockedThreadsPage.xaml", UriKind.Relative));
+            NavigationService.Navigate(new Uri(ViewPaths.BlockedThreadsPagePath, UriKind.Relative));
         }
 
         private void ButtonBlacklistTap(object sender, System.Windows.Input.GestureEventArgs e)
         {
-            NavigationService.Navigate(new Uri("/Views/BlacklistPage.xaml", UriKind.Relative));
+            NavigationService.Navigate(new Uri(ViewPaths.BlacklistPagePath, UriKind.Relative));
         }
 
         private void ButtonAdvancedTap(object sender, System.Windows.Input.GestureEventArgs e)
         {
-            NavigationService.Navigate(new Uri("/Views/AdvancedSettingPage.xaml", UriKind.Relative));
+            NavigationService.Navigate(new Uri(ViewPaths.AdvancedSettingPagePath, UriKind.Relative));
         }
 
         private void ShowTurnOnPrivateMessageBox()
@@ -433,8 +432,8 @@ namespace Nokia.SpamFilter.UI.Views
                 LayoutRoot.IsHitTestVisible = true;
             }
 
-            bool isResult = AppData.RpcClient.SetBoolSetting((int)Setting.SettingItem.Private, true);
-            if (isResult)
+            bool settingApplied = AppData.RpcClient.SetBoolSetting((int)Setting.SettingItem.Private, true);
+            if (settingApplied)
             {
                 _enablePrivateFilter = true;
                 AppData.StorageAccessor.SetSettingValue(new Setting
@@ -456,7 +455,7 @@ namespace Nokia.SpamFilter.UI.Views
         /// Used as the cancel action of the missing-component prompt. When _obaError is set, the
         /// page stays non-interactive and dimmed to 0.3 opacity.
         /// </summary>
-        private void EnableLayoutHitTest1()
+        private void EnableLayoutHitTestUnlessObaError()
         {
             if (_obaError)
             {
@@ -469,7 +468,7 @@ namespace Nokia.SpamFilter.UI.Views
             }
         }
 
-        private void EnableLayoutHitTest2()
+        private void EnableLayoutHitTestUnlessObaNotMap()
         {
             if (!_obaNotMap)
             {
@@ -548,23 +547,23 @@ namespace Nokia.SpamFilter.UI.Views
         /// </summary>
         private void DetectOBAMap()
         {
-            bool isNot = false;
+            bool notLaunched = false;
 
             try
             {
                 if (!AppData.IsOBALaunched())
                 {
-                    isNot = true;
+                    notLaunched = true;
                 }
             }
             catch
             {
-                isNot = true;
+                notLaunched = true;
             }
 
             // Blocking takes effect only when IsOBALaunched returned true without throwing and the
             // Dependency feature is supported.
-            if (!isNot && SpamFilterFeatureManager.IsFeatureSupported(SpamFilterFeature.Dependency))
+            if (!notLaunched && SpamFilterFeatureManager.IsFeatureSupported(SpamFilterFeature.Dependency))
             {
                 _obaNotMap = true;
                 SupportedOrientations = SupportedPageOrientation.Portrait;
@@ -577,7 +576,7 @@ namespace Nokia.SpamFilter.UI.Views
                     Resource.Prompt_Notes_OBAVersionNotMapError, string.Empty,
                     Resource.Prompt_Button_Text_Ok,
                     Resource.Prompt_Button_Text_Cancel, MessageBoxPromptButtonType.OkCancel, NavigateToMarketplace,
-                    EnableLayoutHitTest1);
+                    EnableLayoutHitTestUnlessObaError);
             }
         }
 
@@ -611,7 +610,7 @@ namespace Nokia.SpamFilter.UI.Views
 
         private void TextScheduleAbstract_Tap(object sender, System.Windows.Input.GestureEventArgs e)
         {
-            this.NavigationService.Navigate(new Uri("/Views/SchedulePage.xaml", UriKind.Relative));
+            this.NavigationService.Navigate(new Uri(ViewPaths.SchedulePagePath, UriKind.Relative));
         }
 
         /// <summary>
