@@ -84,7 +84,7 @@ namespace Nokia.SpamFilter.UI
                 }
                 // ErrorPage reads its static fields when shown, so they have to be set before this
                 // navigation.
-                RootFrame.Navigate(new Uri("/Views/ErrorPage.xaml", UriKind.Relative));
+                RootFrame.Navigate(new Uri(ViewPaths.ErrorPagePath, UriKind.Relative));
             }
         }
 
@@ -114,7 +114,7 @@ namespace Nokia.SpamFilter.UI
                     ErrorPage.ExceptionInnerDetails = ex.InnerException.Source;
                     ErrorPage.ExceptionInnerStack = ex.InnerException.StackTrace;
                 }
-                RootFrame.Navigate(new Uri("/Views/ErrorPage.xaml", UriKind.Relative));
+                RootFrame.Navigate(new Uri(ViewPaths.ErrorPagePath, UriKind.Relative));
             }
         }
 
@@ -132,7 +132,7 @@ namespace Nokia.SpamFilter.UI
             // exception; the error page shows no details because ErrorPage fields are not set on
             // this path.
             e.Handled = true;
-            RootFrame.Navigate(new Uri("/Views/ErrorPage.xaml", UriKind.Relative));
+            RootFrame.Navigate(new Uri(ViewPaths.ErrorPagePath, UriKind.Relative));
         }
 
         // Code to execute on Unhandled Exceptions
@@ -176,8 +176,7 @@ namespace Nokia.SpamFilter.UI
             RootFrame.NavigationFailed += RootFrame_NavigationFailed;
 
             // Flow direction is set once at startup; later culture changes do not flip layout.
-            FlowDirectionHelper flowDirection = new FlowDirectionHelper(); 
-            RootFrame.FlowDirection = flowDirection.FlowDirection;
+            RootFrame.FlowDirection = new FlowDirectionHelper().FlowDirection;
 
             // Ensure we don't initialize again
             phoneApplicationInitialized = true;

@@ -63,14 +63,14 @@ namespace Nokia.SpamFilter.UI.Views
                 ImageSearch.Source = new BitmapImage { UriSource = new Uri("/Images/search.png", UriKind.Relative) };
             }
 
-            ButtonSearch.NavigateUri = new Uri("/Views/PhoneNumberAttributionPage.xaml", UriKind.Relative);
+            ButtonSearch.NavigateUri = new Uri(ViewPaths.SearchLocationPagePath, UriKind.Relative);
             // When the page is opened with ExitAppKey set to "ExitApp", the back key ends the app
             // instead of going back.
-            if (this.NavigationContext.QueryString.ContainsKey("ExitAppKey"))
+            if (this.NavigationContext.QueryString.ContainsKey(SpamFilterConstants.ExitAppKey))
             {
                 try
                 {
-                    ExitAppValue = this.NavigationContext.QueryString["ExitAppKey"];
+                    ExitAppValue = this.NavigationContext.QueryString[SpamFilterConstants.ExitAppKey];
                 }
                 catch
                 {
@@ -89,51 +89,51 @@ namespace Nokia.SpamFilter.UI.Views
         /// </summary>
         void Show()
         {
-            var Strs = Setting.SettingsKeyStr;
+            var settingKeys = Setting.SettingsKeyStr;
             
             // A setting missing from storage leaves its flag false and its switch untouched. Each
             // value found must be a bool, or the cast throws.
             Dictionary<string, object> settings = AppData.StorageAccessor.GetAllSettings();
 
-            if (settings.ContainsKey(Strs[(int)Setting.SettingItem.CheckSmsPublicCache]))
+            if (settings.ContainsKey(settingKeys[(int)Setting.SettingItem.CheckSmsPublicCache]))
             {
-                var status = (bool)settings[Strs[(int)Setting.SettingItem.CheckSmsPublicCache]];
+                var status = (bool)settings[settingKeys[(int)Setting.SettingItem.CheckSmsPublicCache]];
                 _enablePrivate = status;
                 ToggleSwitchPrivate.IsChecked = status;
                 ToggleSwitchPrivateStatus(_enablePrivate);
             }
 
-            if (settings.ContainsKey(Strs[(int)Setting.SettingItem.NotifyOnIncomingMsg]))
+            if (settings.ContainsKey(settingKeys[(int)Setting.SettingItem.NotifyOnIncomingMsg]))
             {
-                var status = (bool)settings[Strs[(int)Setting.SettingItem.NotifyOnIncomingMsg]];
+                var status = (bool)settings[settingKeys[(int)Setting.SettingItem.NotifyOnIncomingMsg]];
                 _showNotification = status;
                 ToggleSwitchAcceptNotification.IsChecked = status;
                 ToggleSwitchAcceptNotificationStatus(_showNotification);
             }
 
-            if (settings.ContainsKey(Strs[(int)Setting.SettingItem.AutoUpdateKeywords]))
+            if (settings.ContainsKey(settingKeys[(int)Setting.SettingItem.AutoUpdateKeywords]))
             {
-                var status = (bool)settings[Strs[(int)Setting.SettingItem.AutoUpdateKeywords]];
+                var status = (bool)settings[settingKeys[(int)Setting.SettingItem.AutoUpdateKeywords]];
                 _enableAutoUpdate = status;
                 ToggleSwitchUpdate3Party.IsChecked = status;
                 ToggleSwitchUpdate3PartyStatus(_enableAutoUpdate);
             }
 
-            if (settings.ContainsKey(Strs[(int)Setting.SettingItem.LiveTile]))
+            if (settings.ContainsKey(settingKeys[(int)Setting.SettingItem.LiveTile]))
             {
-                var status = (bool)settings[Strs[(int)Setting.SettingItem.LiveTile]];
+                var status = (bool)settings[settingKeys[(int)Setting.SettingItem.LiveTile]];
                 _enableLivetile = status;
                 ToggleSwitchLivetile.IsChecked = status;
             }
             // Whether the tile is actually pinned wins over the stored value, since the user can
             // unpin the tile from the start screen outside the app.
-            _enableLivetile = AppData.LiveTileExists("/Views/MainPage.xaml");
+            _enableLivetile = AppData.LiveTileExists(AppData.LiveTileUri);
             ToggleSwitchLivetileStatus(_enableLivetile);
             ToggleSwitchLivetile.IsChecked = _enableLivetile;
 
-            if (settings.ContainsKey(Strs[(int)Setting.SettingItem.CheckPhoneBlackList]))
+            if (settings.ContainsKey(settingKeys[(int)Setting.SettingItem.CheckPhoneBlackList]))
             {
-                var status = (bool)settings[Strs[(int)Setting.SettingItem.CheckPhoneBlackList]];
+                var status = (bool)settings[settingKeys[(int)Setting.SettingItem.CheckPhoneBlackList]];
                 _enableBlacklist = status;
                 // Private checks need the blacklist. If the blacklist is off, private checking is
                 // turned off on screen and in the service.
@@ -268,8 +268,8 @@ namespace Nokia.SpamFilter.UI.Views
 
         private void ButtonPrivacyTap(object sender, GestureEventArgs e)
         {
-            var wbt = new WebBrowserTask { Uri = new Uri("http://www.privacy-info.example")};
-            wbt.Show();
+            var browserTask = new WebBrowserTask { Uri = new Uri("http://www.privacy-info.example")};
+            browserTask.Show();
         }
 
         /// <summary>
@@ -308,7 +308,7 @@ namespace Nokia.SpamFilter.UI.Views
              int blockedCalls = AppData.RpcClient.GetNewBlockedCallCount();
              int blockedMessages = AppData.RpcClient.GetNewBlockedMessageCount();
              // This avoids pinning a second tile for the same page.
-             if (!AppData.LiveTileExists("/Views/MainPage.xaml"))
+             if (!AppData.LiveTileExists(AppData.LiveTileUri))
              {
                  AppData.CreateLiveTile(blockedCalls, blockedMessages);
              }
@@ -325,7 +325,7 @@ namespace Nokia.SpamFilter.UI.Views
             _enableLivetile = false;
             ToggleSwitchLivetileStatus(false);
             AppData.RpcClient.SetBoolSetting((int)Setting.SettingItem.LiveTile, false);
-            if (AppData.LiveTileExists("/Views/MainPage.xaml"))
+            if (AppData.LiveTileExists(AppData.LiveTileUri))
             {
                 AppData.DeleteLiveTile();
             }
@@ -370,17 +370,17 @@ namespace Nokia.SpamFilter.UI.Views
         /// </summary>
         private void SaveSettings()
         {
-            var keleys = new List<Setting.SettingItem>();
-            keleys.Add(Setting.SettingItem.CheckSmsPublicCache);
-            keleys.Add(Setting.SettingItem.NotifyOnIncomingMsg);
-            keleys.Add(Setting.SettingItem.AutoUpdateKeywords);
-            keleys.Add(Setting.SettingItem.LiveTile);
+            var keys = new List<Setting.SettingItem>();
+            keys.Add(Setting.SettingItem.CheckSmsPublicCache);
+            keys.Add(Setting.SettingItem.NotifyOnIncomingMsg);
+            keys.Add(Setting.SettingItem.AutoUpdateKeywords);
+            keys.Add(Setting.SettingItem.LiveTile);
             var settings = new List<object>();
             settings.Add(_enablePrivate);
             settings.Add(_showNotification);
             settings.Add(_enableAutoUpdate);
             settings.Add(_enableLivetile);
-            AppData.StorageAccessor.SetAllSettings(keleys, settings);
+            AppData.StorageAccessor.SetAllSettings(keys, settings);
             ToggleSwitchPrivate.IsEnabled = false;
             ToggleSwitchLivetile.IsEnabled = false;
             ToggleSwitchUpdate3Party.IsEnabled = false;
@@ -390,7 +390,7 @@ namespace Nokia.SpamFilter.UI.Views
         protected override void OnBackKeyPress(System.ComponentModel.CancelEventArgs e)
         {
             base.OnBackKeyPress(e);
-            if (ExitAppValue == "ExitApp")
+            if (ExitAppValue == SpamFilterConstants.ExitAppValue)
             {
                 // The settings are saved here because the app is terminated right after.
                 SaveSettings();

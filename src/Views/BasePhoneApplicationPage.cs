@@ -90,8 +90,8 @@ namespace Nokia.SpamFilter.UI.Views
             {
                 // A white background colour means the light theme, so the black check icon is
                 // chosen to stay visible.
-                object obj = Resources["PhoneBackgroundColor"];
-                if (obj.ToString().Equals("#FFFFFFFF"))
+                object backgroundColor = Resources["PhoneBackgroundColor"];
+                if (backgroundColor.ToString().Equals("#FFFFFFFF"))
                 {
                     return new ApplicationBarIconButton { IconUri = new Uri("/Images/check_Black.png", UriKind.Relative), Text = Nokia.SpamFilter.UI.Resources.Resources.AppBar_Button_Trust };
                 }
@@ -165,8 +165,8 @@ namespace Nokia.SpamFilter.UI.Views
         {
             get
             {
-                object obj = Resources["PhoneBackgroundColor"];
-                if (obj.ToString().Equals("#FFFFFFFF"))
+                object backgroundColor = Resources["PhoneBackgroundColor"];
+                if (backgroundColor.ToString().Equals("#FFFFFFFF"))
                 {
                     return true;
                 }
@@ -247,7 +247,7 @@ namespace Nokia.SpamFilter.UI.Views
 
         protected virtual void ContactsSearchCompleted(object sender, ContactsSearchEventArgs e)
         {
-            int index = 0;
+            int addedCount = 0;
             // If the list was cleared before results arrive, a new search is started and fills it
             // instead of this pass.
             if (AppData.PhoneBookContacts == null)
@@ -273,7 +273,7 @@ namespace Nokia.SpamFilter.UI.Views
                     }
                     AppData.PhoneBookContacts.Add(contact);
                     // This counts only the added contacts and is never read.
-                    index++;
+                    addedCount++;
                 }
             }
         }
@@ -284,7 +284,7 @@ namespace Nokia.SpamFilter.UI.Views
         /// </summary>
         public bool IsBlockListFull()
         {
-            if (AppData.GetBlacklistAmount() >= 1000)
+            if (AppData.GetBlacklistAmount() >= SpamFilterConstants.MaximumBlacklistItem)
             {
                 ShowBlacklistMoreThanMax();
                 return true;
@@ -389,7 +389,7 @@ namespace Nokia.SpamFilter.UI.Views
 
         void SearchNumberButtonClick(object sender, EventArgs e)
         {
-            Uri uri = new Uri("/Views/PhoneNumberAttributionPage.xaml", UriKind.Relative);
+            Uri uri = new Uri(ViewPaths.SearchLocationPagePath, UriKind.Relative);
             this.NavigationService.Navigate(uri);
         }
 

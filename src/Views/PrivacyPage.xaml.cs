@@ -47,11 +47,11 @@ namespace Nokia.SpamFilter.UI.Views
             // Reset on every navigation so that a value from an earlier visit is not reused.
             this.ExitAppValue = string.Empty;
 
-            if (this.NavigationContext.QueryString.ContainsKey("ExitAppKey"))
+            if (this.NavigationContext.QueryString.ContainsKey(SpamFilterConstants.ExitAppKey))
             {
                 try
                 {
-                    this.ExitAppValue = this.NavigationContext.QueryString["ExitAppKey"];
+                    this.ExitAppValue = this.NavigationContext.QueryString[SpamFilterConstants.ExitAppKey];
                 }
                 catch 
                 {
@@ -103,7 +103,7 @@ namespace Nokia.SpamFilter.UI.Views
             // accepted.
             AppData.StorageAccessor.SetAllSettings(itemNames, itemValues);
 
-            if (ExitAppValue == "ExitApp")
+            if (ExitAppValue == SpamFilterConstants.ExitAppValue)
             {
                 // With "ExitApp", accepting goes back to the page that opened the notice instead
                 // of opening MainPage.
@@ -113,7 +113,7 @@ namespace Nokia.SpamFilter.UI.Views
             else
             {
                 // Builds "/Views/MainPage.xaml?pr=true".
-                this.NavigationService.Navigate(new Uri(string.Format("{0}?{1}={2}", "/Views/MainPage.xaml", "pr", "true"), UriKind.Relative));
+                this.NavigationService.Navigate(new Uri(string.Format("{0}?{1}={2}", ViewPaths.MainPagePath, MainPage.ParamPrivacyHasBeenRead, "true"), UriKind.Relative));
             }
         }
 

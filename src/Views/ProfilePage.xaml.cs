@@ -93,7 +93,7 @@ namespace Nokia.SpamFilter.UI.Views
             NavigationContext.QueryString.TryGetValue(ParamBlockedDateTime, out _paramBlockedDateTime);
 
             string fromWhereToProfile;
-            NavigationContext.QueryString.TryGetValue("FromWhereToProfile", out fromWhereToProfile);
+            NavigationContext.QueryString.TryGetValue(SpamFilterConstants.FromWhereToProfileKey, out fromWhereToProfile);
             if (!string.IsNullOrEmpty(fromWhereToProfile))
             {
                 // int.Parse throws on a value that is present but not numeric; when the key is
@@ -156,7 +156,7 @@ namespace Nokia.SpamFilter.UI.Views
                     break;
 
                 case SpamFilterConstants.FromWhereToProfile.BlockMsgList:
-                    ShowBlockMsgistNumProfile();
+                    ShowBlockMsglistNumProfile();
                     break;
             }
         }
@@ -203,11 +203,11 @@ namespace Nokia.SpamFilter.UI.Views
         /// </summary>
         private void BuildAppBar()
         {
-            NokiaApplicationBarIconButton profile = CancelButton;
+            NokiaApplicationBarIconButton actionButton = CancelButton;
             // The initial icon is replaced by the Show methods for each source page.
-            profile.IconUri = UnblockButtonUri;
-            profile.Click += buttonClick;
-            ApplicationBar.Buttons.Add(profile);
+            actionButton.IconUri = UnblockButtonUri;
+            actionButton.Click += buttonClick;
+            ApplicationBar.Buttons.Add(actionButton);
         }
 
         /// <summary>
@@ -265,7 +265,7 @@ namespace Nokia.SpamFilter.UI.Views
             }
         }
 
-        private void ShowBlockMsgistNumProfile()
+        private void ShowBlockMsglistNumProfile()
         {
             TextBlockBlockedCallDateTime.Visibility = Visibility.Collapsed;
             TextBlockStatus.Visibility = Visibility.Collapsed;
@@ -289,7 +289,7 @@ namespace Nokia.SpamFilter.UI.Views
                     TextBlockBlockedCallDateTime.Visibility = Visibility.Visible;
                 }
 
-                NokiaApplicationBarIconButton profile = (ApplicationBar.Buttons[0] as NokiaApplicationBarIconButton);
+                NokiaApplicationBarIconButton actionButton = (ApplicationBar.Buttons[0] as NokiaApplicationBarIconButton);
                 // With no blocked message, the button keeps its earlier label and icon.
                 if (this._latestBlockedMessage != null)
                 {
@@ -300,31 +300,31 @@ namespace Nokia.SpamFilter.UI.Views
                     {
                         if (this.IsInBlackList())
                         {
-                            profile.Text = SpamFilter.UI.Resources.Resources.AppBar_Button_UnBlocked;
-                            profile.IconUri = UnblockButtonUri;
+                            actionButton.Text = SpamFilter.UI.Resources.Resources.AppBar_Button_UnBlocked;
+                            actionButton.IconUri = UnblockButtonUri;
                         }
                         else
                         {
-                            profile.Text = SpamFilter.UI.Resources.Resources.AppBar_Button_Blocked;
-                            profile.IconUri = BlockButtonUri;
+                            actionButton.Text = SpamFilter.UI.Resources.Resources.AppBar_Button_Blocked;
+                            actionButton.IconUri = BlockButtonUri;
                         }
                     }
                     else
                     {
                         if (this.IsInBlackList())
                         {
-                            profile.Text = SpamFilter.UI.Resources.Resources.AppBar_Button_UnBlocked;
-                            profile.IconUri = UnblockButtonUri;
+                            actionButton.Text = SpamFilter.UI.Resources.Resources.AppBar_Button_UnBlocked;
+                            actionButton.IconUri = UnblockButtonUri;
                         }
                         else if (AppData.InWhitelist(this.ViewModel.PhoneNumberString))
                         {
-                            profile.Text = SpamFilter.UI.Resources.Resources.AppBar_Button_Blocked;
-                            profile.IconUri = BlockButtonUri;
+                            actionButton.Text = SpamFilter.UI.Resources.Resources.AppBar_Button_Blocked;
+                            actionButton.IconUri = BlockButtonUri;
                         }
                         else
                         {
-                            profile.Text = SpamFilter.UI.Resources.Resources.AppBar_Button_Trust;
-                            profile.IconUri = TrustButtonUri;
+                            actionButton.Text = SpamFilter.UI.Resources.Resources.AppBar_Button_Trust;
+                            actionButton.IconUri = TrustButtonUri;
                         }
                     }
                 }
@@ -391,7 +391,7 @@ namespace Nokia.SpamFilter.UI.Views
             else
             {
                 // At 1000 or more blocked entries, no new number is added.
-                if (AppData.GetBlacklistAmount() >= 1000)
+                if (AppData.GetBlacklistAmount() >= SpamFilterConstants.MaximumBlacklistItem)
                 {
                     ShowBlacklistMoreThanMax();
                 }
@@ -453,11 +453,11 @@ namespace Nokia.SpamFilter.UI.Views
             }
             else
             {
-                // The condition repeats the choice made in ShowBlockMsgistNumProfile, so the action
+                // The condition repeats the choice made in ShowBlockMsglistNumProfile, so the action
                 // matches the label; with no blocked message, a number not yet trusted is trusted.
                 if ((this._latestBlockedMessage != null && this._latestBlockedMessage.BlockedBy.Contains("bl")) || AppData.InWhitelist(this.ViewModel.PhoneNumberString))
                 {
-                    if (AppData.GetBlacklistAmount() >= 1000)
+                    if (AppData.GetBlacklistAmount() >= SpamFilterConstants.MaximumBlacklistItem)
                     {
                         this.ShowBlacklistMoreThanMax();
                     }

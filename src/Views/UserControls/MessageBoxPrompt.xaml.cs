@@ -143,14 +143,14 @@ namespace Nokia.SpamFilter.UI.Views.UserControls
         /// Uses the system message box rather than the custom popup, so this overload blocks until
         /// the user answers and ignores the page argument.
         /// </summary>
-        public static void Show(BasePhoneApplicationPage page, string title, string notes, System.Windows.MessageBoxButton messageBoxPromptButtonType, ButtonOkTapDelegate buttonOkTap, ButtonCancelTapDelegate buttonCancelTap)
+        public static void Show(BasePhoneApplicationPage page, string title, string notes, System.Windows.MessageBoxButton messageBoxButton, ButtonOkTapDelegate buttonOkTap, ButtonCancelTapDelegate buttonCancelTap)
         {
-            var res = System.Windows.MessageBox.Show(notes, title, messageBoxPromptButtonType);
-            if (res == System.Windows.MessageBoxResult.OK && buttonOkTap != null)
+            var result = System.Windows.MessageBox.Show(notes, title, messageBoxButton);
+            if (result == System.Windows.MessageBoxResult.OK && buttonOkTap != null)
             {
                 buttonOkTap();
             }
-            if (res == System.Windows.MessageBoxResult.Cancel && buttonCancelTap != null)
+            if (result == System.Windows.MessageBoxResult.Cancel && buttonCancelTap != null)
             {
                 buttonCancelTap();
             }
@@ -160,14 +160,14 @@ namespace Nokia.SpamFilter.UI.Views.UserControls
         /// The button text arguments are not passed on, because the system message box keeps its
         /// own OK and Cancel labels.
         /// </summary>
-        public static void Show(BasePhoneApplicationPage page, string title, string notes, string okButtonContent, string cancelButtonContent, System.Windows.MessageBoxButton messageBoxPromptButtonType, ButtonOkTapDelegate buttonOkTap, ButtonCancelTapDelegate buttonCancelTap)
+        public static void Show(BasePhoneApplicationPage page, string title, string notes, string okButtonContent, string cancelButtonContent, System.Windows.MessageBoxButton messageBoxButton, ButtonOkTapDelegate buttonOkTap, ButtonCancelTapDelegate buttonCancelTap)
         {
-            var res = System.Windows.MessageBox.Show(notes, title, messageBoxPromptButtonType);
-            if (res == System.Windows.MessageBoxResult.OK && buttonOkTap != null)
+            var result = System.Windows.MessageBox.Show(notes, title, messageBoxButton);
+            if (result == System.Windows.MessageBoxResult.OK && buttonOkTap != null)
             {
                 buttonOkTap();
             }
-            if (res == System.Windows.MessageBoxResult.Cancel && buttonCancelTap != null)
+            if (result == System.Windows.MessageBoxResult.Cancel && buttonCancelTap != null)
             {
                 buttonCancelTap();
             }
@@ -424,9 +424,9 @@ namespace Nokia.SpamFilter.UI.Views.UserControls
         /// </summary>
         private void CheckBoxStatusSave()
         {
-            var list = new List<SettingItem> { SettingItem.PopDialogCheckBoxStatus };
-            var obj = new List<object> { IsChecked };
-            AppData.StorageAccessor.SetAllSettings(list, obj);
+            var keys = new List<SettingItem> { SettingItem.PopDialogCheckBoxStatus };
+            var values = new List<object> { IsChecked };
+            AppData.StorageAccessor.SetAllSettings(keys, values);
 
         }
     }
