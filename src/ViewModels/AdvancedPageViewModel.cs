@@ -38,15 +38,15 @@ namespace Nokia.SpamFilter.UI.ViewModels
 
             // These set the fields, not the properties, so no PropertyChanged is raised during
             // construction.
-            VersionOne();
-            VersionTwo();
+            SetAutoKeywordUpdateVisibility();
+            SetManualKeywordUpdateAndLiveTileVisibility();
         }
 
         /// <summary>
         /// The automatic keyword update option is visible only when the feature manager reports
         /// support for it.
         /// </summary>
-        private void VersionOne()
+        private void SetAutoKeywordUpdateVisibility()
         {
             if (SpamFilterFeatureManager.IsFeatureSupported(SpamFilterFeature.AutoKeywordSmsUpdate))
             {
@@ -61,7 +61,7 @@ namespace Nokia.SpamFilter.UI.ViewModels
         /// <summary>
         /// Each visibility depends only on its own feature flag, so the two options can differ.
         /// </summary>
-        private void VersionTwo()
+        private void SetManualKeywordUpdateAndLiveTileVisibility()
         {
             if (SpamFilterFeatureManager.IsFeatureSupported(SpamFilterFeature.ManualUpdateByKeyword))
             {
@@ -85,11 +85,11 @@ namespace Nokia.SpamFilter.UI.ViewModels
         /// <summary>
         /// Takes the three visibilities as given and skips the feature checks.
         /// </summary>
-        public AdvancedPageViewModel(System.Windows.Visibility manuallyStr, System.Windows.Visibility autoupdatedStr,System.Windows.Visibility livetileStr)
+        public AdvancedPageViewModel(System.Windows.Visibility manuallyKeywordUpdatedVisibility, System.Windows.Visibility autoKeywordUpdatedVisibility,System.Windows.Visibility livetileVisibility)
         {
-            this.manuallyKeywordUpdatedV = manuallyStr;
-            this.autoKeywordUpdatedV = autoupdatedStr;
-            this.livetileV = livetileStr;
+            this.manuallyKeywordUpdatedV = manuallyKeywordUpdatedVisibility;
+            this.autoKeywordUpdatedV = autoKeywordUpdatedVisibility;
+            this.livetileV = livetileVisibility;
         }
 
 

@@ -93,7 +93,7 @@ namespace Nokia.SpamFilter.UI.ViewModels
             
         }
 
-        public string CountTipText(string str)
+        public string CountTipText(string count)
         {
             return "";
         }
@@ -198,20 +198,20 @@ namespace Nokia.SpamFilter.UI.ViewModels
             {
                 int index = AllowedlistNumbers.IndexOf(allowedListNumber);
                 Models.Contact contact = AppData.GetContact(number);
-                Nokia.SpamFilter.UI.Models.AllowedListNumber allowedListNum;
+                Nokia.SpamFilter.UI.Models.AllowedListNumber newAllowedListNumber;
                 if (null != contact)
                 {
                     // The shown number is the phone book's form of it, not the stored form.
-                    allowedListNum = new Models.AllowedListNumber() { Number = AppData.GetNumberInPhoneBook(contact, allowedListNumber.Number), ContactName = contact.Name, NumberVisibility = Visibility.Visible };
+                    newAllowedListNumber = new Models.AllowedListNumber() { Number = AppData.GetNumberInPhoneBook(contact, allowedListNumber.Number), ContactName = contact.Name, NumberVisibility = Visibility.Visible };
                     
                 }
                 else
                 {
-                    allowedListNum = new Models.AllowedListNumber() { Number = number, NumberVisibility = Visibility.Collapsed };
+                    newAllowedListNumber = new Models.AllowedListNumber() { Number = number, NumberVisibility = Visibility.Collapsed };
                 }
                 // Inserting before removing keeps the position: an old entry at index 2 is pushed
                 // to 3 and then removed, leaving the new one at 2.
-                AllowedlistNumbers.Insert(index, allowedListNum);
+                AllowedlistNumbers.Insert(index, newAllowedListNumber);
                 this.AllowedlistNumbers.Remove(allowedListNumber);   
             }
         }
@@ -330,18 +330,18 @@ namespace Nokia.SpamFilter.UI.ViewModels
         {
             if (this.RawAllowedlist != null)
             {
-                foreach (AllowListItem number in this.RawAllowedlist)
+                foreach (AllowListItem item in this.RawAllowedlist)
                 {
                     // With a phone-book contact, the entry shows its name and the phone book's
                     // form of the number; otherwise it keeps the stored number, collapsed.
-                    Models.Contact contact = AppData.GetContact(number.PhoneNumber);
+                    Models.Contact contact = AppData.GetContact(item.PhoneNumber);
                     if (null != contact)
                     {
-                        this.AllowedlistNumbers.Add(new Models.AllowedListNumber() { Number = AppData.GetNumberInPhoneBook(contact, number.PhoneNumber), ContactName = contact.Name, NumberVisibility = Visibility.Visible });
+                        this.AllowedlistNumbers.Add(new Models.AllowedListNumber() { Number = AppData.GetNumberInPhoneBook(contact, item.PhoneNumber), ContactName = contact.Name, NumberVisibility = Visibility.Visible });
                     }
                     else
                     {
-                        this.AllowedlistNumbers.Add(new Models.AllowedListNumber() { Number = number.PhoneNumber, NumberVisibility = Visibility.Collapsed });
+                        this.AllowedlistNumbers.Add(new Models.AllowedListNumber() { Number = item.PhoneNumber, NumberVisibility = Visibility.Collapsed });
                     }
                 }
             }

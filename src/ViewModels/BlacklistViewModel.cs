@@ -53,11 +53,11 @@ namespace Nokia.SpamFilter.UI.ViewModels
             }
         }
 
-        public string CountTipText(string str)
+        public string CountTipText(string count)
         {
             // The limit 1000 is fixed here and also set separately as ViewModelBase.MaxListItem,
             // so changing one does not change the other.
-            return string.Format(Resources.BlacklistPage_ListCount, new object[] { str, 1000});
+            return string.Format(Resources.BlacklistPage_ListCount, new object[] { count, SpamFilterConstants.MaximumBlacklistItem});
         }
         /// <summary>
         /// Only sets the count text. BlacklistNumbers and RemovedBlacklistItems stay null, so the
@@ -154,11 +154,11 @@ namespace Nokia.SpamFilter.UI.ViewModels
         /// <summary>
         /// Method to remove the specified blacklist data from the BlacklistNumbers.
         /// </summary>
-        /// <param name="list">Blacklist phone numbers</param>
-        public void RemoveBlacklistNumbers(IList<string> list)
+        /// <param name="phoneNumbers">Blacklist phone numbers</param>
+        public void RemoveBlacklistNumbers(IList<string> phoneNumbers)
         {
             // The list must not be null. Each entry removes at most one displayed item.
-            foreach (string phoneNum in list)
+            foreach (string phoneNum in phoneNumbers)
             {
                 RemoveBlacklistNumber(phoneNum);
             }

@@ -104,8 +104,7 @@ namespace Nokia.SpamFilter.UI.ViewModels
 
             // Nothing is read unless the call-blocking service agrees first, so a false answer
             // leaves the list unchanged.
-            bool bRes = AppData.RpcClient.PrepareToReadBlockedCall();
-            if (bRes == false)
+            if (AppData.RpcClient.PrepareToReadBlockedCall() == false)
             {
                 return;
             }
@@ -118,7 +117,7 @@ namespace Nokia.SpamFilter.UI.ViewModels
                 foreach (Call blockedCallLog in blockedCallLogs.OrderBy(c => c.DateTime))
                 {
                     if (BlockedCalls.Any(b => b.Id == blockedCallLog.Id)) continue; // a full load does not clear the new flag
-                    String number = (String.IsNullOrEmpty(blockedCallLog.PhoneNumber)) ? "private" : blockedCallLog.PhoneNumber;
+                    String number = (String.IsNullOrEmpty(blockedCallLog.PhoneNumber)) ? SpamFilterConstants.PrivateNumber : blockedCallLog.PhoneNumber;
                     BlockedCall blockedCall = new BlockedCall();
                     blockedCall.Id = blockedCallLog.Id;
                     blockedCall.BlockedBy = blockedCallLog.BlockedBy;
@@ -133,12 +132,12 @@ namespace Nokia.SpamFilter.UI.ViewModels
                         // Parse DateTime error, set it to the lowest value, so that item can be shown at the bottom
                         blockedCall.BlockedDateTime = DateTime.MinValue;
                     }
-                    if (number.Equals("private", StringComparison.OrdinalIgnoreCase))
+                    if (number.Equals(SpamFilterConstants.PrivateNumber, StringComparison.OrdinalIgnoreCase))
                     {
                         blockedCall.DisplayName = Resources.Resources.Common_Text_Private;
                         blockedCall.MobileNumber = new PhoneNumber { Number = number };
                     }
-                    else if (number.Equals("unknown", StringComparison.OrdinalIgnoreCase))
+                    else if (number.Equals(SpamFilterConstants.UnknownNumber, StringComparison.OrdinalIgnoreCase))
                     {
                         blockedCall.DisplayName = Resources.Resources.Common_Text_Unknown;
                         blockedCall.MobileNumber = new PhoneNumber { Number = number };
@@ -166,7 +165,7 @@ namespace Nokia.SpamFilter.UI.ViewModels
                         // Only named or numbered callers are checked against the cap; private and
                         // unknown calls are inserted without it. At 1000 entries the bottom
                         // (oldest) row is dropped before the new one goes on top.
-                        if (this.BlockedCalls.Count >= 1000)
+                        if (this.BlockedCalls.Count >= SpamFilterConstants.MaximumBlockedHistoryItem)
                         {
                             this.BlockedCalls.RemoveAt(BlockedCalls.Count - 1);
                         }
@@ -177,18 +176,18 @@ namespace Nokia.SpamFilter.UI.ViewModels
         }
         public void UpdateBlockedCall(string number)
         {
-            var ret = new List<BlockedCall>();
-            // Where is lazy, so the matches are copied into ret before the collection is edited
-            // below; editing while enumerating the query would throw.
-            var listIte = BlockedCalls.Where(bn => PhoneNumbersUtils.IsSameNumber(bn.MobileNumber.Number, number));
+            var matchingCalls = new List<BlockedCall>();
+            // Where is lazy, so the matches are copied into matchingCalls before the collection is
+            // edited below; editing while enumerating the query would throw.
+            var matchQuery = BlockedCalls.Where(bn => PhoneNumbersUtils.IsSameNumber(bn.MobileNumber.Number, number));
 
-            foreach (var item in listIte)
+            foreach (var item in matchQuery)
 			{
-                ret.Add(item);
+                matchingCalls.Add(item);
 			}
-            if (ret != null)
+            if (matchingCalls != null)
             {
-                foreach (BlockedCall callItem in ret)
+                foreach (BlockedCall callItem in matchingCalls)
                 {
                     int index = BlockedCalls.IndexOf(callItem);
                     Contact contact = AppData.GetContact(number);
@@ -337,8 +336,8 @@ namespace Nokia.SpamFilter.UI.ViewModels
             //Add into addedBlacklistItems
             AddedBlacklistItems.Add(new BlacklistItem() { PhoneNumber=number });
 
-            BlacklistItem item = BlacklistItems.FirstOrDefault(b => PhoneNumbersUtils.IsSameNumber(7, b.PhoneNumber, number));
-            if (item == null)
+            BlacklistItem existingItem = BlacklistItems.FirstOrDefault(b => PhoneNumbersUtils.IsSameNumber(7, b.PhoneNumber, number));
+            if (existingItem == null)
             {
                 //Add into blacklist, check if not exists before add
                 BlacklistItems.Add(new BlacklistItem() { PhoneNumber = number, });
@@ -446,13 +445,13 @@ namespace Nokia.SpamFilter.UI.ViewModels
                 // the number.
                 if (blockedCallLog.Type == Call.PhoneNumberType.Private)
                 {
-                    number = "private";
+                    number = SpamFilterConstants.PrivateNumber;
                     blockedCall.DisplayName = Resources.Resources.Common_Text_Private;
                     blockedCall.MobileNumber = new PhoneNumber { Number = number.Trim() };
                 }
                 else if (blockedCallLog.Type == Call.PhoneNumberType.Unknown)
                 {
-                    number = "unknown";
+                    number = SpamFilterConstants.UnknownNumber;
                     blockedCall.DisplayName = Resources.Resources.Common_Text_Unknown;
                     blockedCall.MobileNumber = new PhoneNumber { Number = number.Trim() };
                 }

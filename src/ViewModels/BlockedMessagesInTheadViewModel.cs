@@ -184,30 +184,30 @@ namespace Nokia.SpamFilter.UI.ViewModels
             }
 
             //update the whitelist table
-            List<WhitelistItem> tmpWhitelistItems = new List<WhitelistItem>();
-            tmpWhitelistItems.Add(new WhitelistItem { PhoneNumber = AppData.NormalizePhoneNumber(phoneNumber) });
+            List<WhitelistItem> addedWhitelistItems = new List<WhitelistItem>();
+            addedWhitelistItems.Add(new WhitelistItem { PhoneNumber = AppData.NormalizePhoneNumber(phoneNumber) });
             // The service is notified only after storage accepts the entry. The return value is
             // the notification result.
-            if (AppData.StorageAccessor.AddWhitelist(tmpWhitelistItems))
+            if (AppData.StorageAccessor.AddWhitelist(addedWhitelistItems))
             {
                 // notify DC whitelist changed
-                Boolean notifySucces = AppData.RpcClient.NotifyBlacklistWhitelistChanged(false, true, AppData.NormalizePhoneNumber(phoneNumber));
+                Boolean notifySucceeded = AppData.RpcClient.NotifyBlacklistWhitelistChanged(false, true, AppData.NormalizePhoneNumber(phoneNumber));
                 // update memory                 
                 #region Notification
 
-                this.WhitelistItems.Add(tmpWhitelistItems[tmpWhitelistItems.Count() - 1]);
+                this.WhitelistItems.Add(addedWhitelistItems[addedWhitelistItems.Count() - 1]);
                 // If notifying fails, the entry just appended is taken off the end in memory and
                 // out of storage again.
-                if (notifySucces == false)
+                if (notifySucceeded == false)
                 {
                     this.WhitelistItems.RemoveAt(this.WhitelistItems.Count() - 1);
-                    AppData.StorageAccessor.RemoveWhitelist(tmpWhitelistItems);
-                    tmpWhitelistItems.RemoveAt(tmpWhitelistItems.Count() - 1);
+                    AppData.StorageAccessor.RemoveWhitelist(addedWhitelistItems);
+                    addedWhitelistItems.RemoveAt(addedWhitelistItems.Count() - 1);
                 }
 
                 #endregion
 
-                return notifySucces;
+                return notifySucceeded;
             }
 
             return false;
@@ -221,7 +221,7 @@ namespace Nokia.SpamFilter.UI.ViewModels
             }
 
             // phoneNumber must not be null, since Equals is called on it.
-            if (phoneNumber.Equals("00000000000"))
+            if (phoneNumber.Equals(SpamFilterConstants.EmptyPhoneNumber))
             {
                 return this.RawBlockedMessages.OrderByDescending(m => m.DateTime)
                                               .Count(m => string.IsNullOrEmpty(m.PhoneNumber));
@@ -273,9 +273,9 @@ namespace Nokia.SpamFilter.UI.ViewModels
             }
             else
             {
-                // The literal is compared as it stands. Messages whose PhoneNumber is null or
+                // EmptyPhoneNumber is compared as it stands. Messages whose PhoneNumber is null or
                 // empty are grouped under it.
-                if (phoneNumber.Equals("00000000000"))
+                if (phoneNumber.Equals(SpamFilterConstants.EmptyPhoneNumber))
                 {
                     messages = rawBlockedMessages.OrderByDescending(m => m.DateTime)
                                                  .Where(message => string.IsNullOrEmpty(message.PhoneNumber))
@@ -339,14 +339,14 @@ namespace Nokia.SpamFilter.UI.ViewModels
             {
                 if (!msg.HasBeenRead)
                 {
-                    Message msg1 = msg.ConvertToRawMessage();
+                    Message readMessage = msg.ConvertToRawMessage();
                     // Stored as text, which Convert.ToBoolean reads back as true; a null string
                     // reads as false, and any other text throws FormatException.
-                    msg1.HasBeenRead = "true";
+                    readMessage.HasBeenRead = "true";
                     // update memory
                     msg.HasBeenRead = true;
                     // add for update storage in the end
-                    readMessages.Add(msg1);
+                    readMessages.Add(readMessage);
                 }
 
                 this.BlockedMessages.Add(msg);
@@ -425,15 +425,15 @@ namespace Nokia.SpamFilter.UI.ViewModels
                     if (IsNumberInWhitelist(number))
                     {
                         // remove from whitelist
-                        List<WhitelistItem> tmpWhitelistItems = new List<WhitelistItem>();
-                        tmpWhitelistItems.Add(new WhitelistItem { PhoneNumber = AppData.NormalizePhoneNumber(number) });
-                        AppData.StorageAccessor.RemoveWhitelist(tmpWhitelistItems);
+                        List<WhitelistItem> removedWhitelistItems = new List<WhitelistItem>();
+                        removedWhitelistItems.Add(new WhitelistItem { PhoneNumber = AppData.NormalizePhoneNumber(number) });
+                        AppData.StorageAccessor.RemoveWhitelist(removedWhitelistItems);
                         AppData.RpcClient.NotifyBlacklistWhitelistChanged(false, false, AppData.NormalizePhoneNumber(number));
                         // update memory
-                        var white = WhitelistItems.FirstOrDefault(w => PhoneNumbersUtils.IsSameNumber(w.PhoneNumber, number));
-                        if (white != null)
+                        var whitelistItem = WhitelistItems.FirstOrDefault(w => PhoneNumbersUtils.IsSameNumber(w.PhoneNumber, number));
+                        if (whitelistItem != null)
                         {
-                            this.WhitelistItems.Remove(white);
+                            this.WhitelistItems.Remove(whitelistItem);
                         }
                     }
                 }
@@ -457,17 +457,17 @@ namespace Nokia.SpamFilter.UI.ViewModels
             // The getter never returns null, so only an empty list skips the loop.
             if (this.BlacklistItems.Count != 0)
             {
-                BlacklistItem tmpItem = null;
+                BlacklistItem matchingItem = null;
                 // FirstOrDefault starts over on each pass, so every entry matching the number is
                 // removed, not just the first. The loop ends because each pass removes the entry
                 // it found.
-                while ((tmpItem = BlacklistItems.FirstOrDefault(b => PhoneNumbersUtils.IsSameNumber(7, b.PhoneNumber, number))) != null)
+                while ((matchingItem = BlacklistItems.FirstOrDefault(b => PhoneNumbersUtils.IsSameNumber(7, b.PhoneNumber, number))) != null)
                 {
-                    this.TmpBlacklistItems.Add(tmpItem);
+                    this.TmpBlacklistItems.Add(matchingItem);
 
-                    this.BlacklistItems.Remove(tmpItem);
+                    this.BlacklistItems.Remove(matchingItem);
                     // notify DC we unblocked number (this also removes number from filteringRules)
-                    AppData.RpcClient.NotifyBlacklistWhitelistChanged(true, false, PhoneNumbersUtils.RemovePhoneNumberSymbol(tmpItem.PhoneNumber));
+                    AppData.RpcClient.NotifyBlacklistWhitelistChanged(true, false, PhoneNumbersUtils.RemovePhoneNumberSymbol(matchingItem.PhoneNumber));
                 }
 
                 this.RemoveBlacklistFromFile();

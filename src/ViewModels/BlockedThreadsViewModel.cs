@@ -115,8 +115,7 @@ namespace Nokia.SpamFilter.UI.ViewModels
         {
             // If the service does not allow reading, nothing is loaded and the list stays as it
             // is.
-            var readBlockedMessage = AppData.RpcClient.PrepareToReadBlockedMessage();
-            if (!readBlockedMessage)
+            if (!AppData.RpcClient.PrepareToReadBlockedMessage())
                 return;
 
             var newData = AppData.StorageAccessor.GetNewAddedBlockedMessages();
@@ -130,7 +129,7 @@ namespace Nokia.SpamFilter.UI.ViewModels
                     // Messages with no number are grouped under "00000000000". GetMessagesInThread
                     // maps that value back to messages with an empty number, so the two must stay
                     // the same.
-                    var phoneNumber = string.IsNullOrEmpty(message.PhoneNumber) ? "00000000000" : message.PhoneNumber;
+                    var phoneNumber = string.IsNullOrEmpty(message.PhoneNumber) ? SpamFilterConstants.EmptyPhoneNumber : message.PhoneNumber;
                     // newData is sorted newest first and the check is an exact string match, so
                     // each sender keeps only its newest message from this batch.
                     if (phoneNumberList.Any(pn => pn.Equals(phoneNumber))) continue;
@@ -157,12 +156,12 @@ namespace Nokia.SpamFilter.UI.ViewModels
                         blockedMessage.BlockedDateTime = DateTime.MinValue;
                     }
 
-                    if (phoneNumber.Equals("private", StringComparison.OrdinalIgnoreCase))
+                    if (phoneNumber.Equals(SpamFilterConstants.PrivateNumber, StringComparison.OrdinalIgnoreCase))
                     {
                         blockedMessage.DisplayName = Resources.Resources.Common_Text_Private;
                         blockedMessage.MobileNumber = new PhoneNumber { Number = phoneNumber };
                     }
-                    else if (phoneNumber.Equals("unknown", StringComparison.OrdinalIgnoreCase))
+                    else if (phoneNumber.Equals(SpamFilterConstants.UnknownNumber, StringComparison.OrdinalIgnoreCase))
                     {
                         blockedMessage.DisplayName = Resources.Resources.Common_Text_Unknown;
                         blockedMessage.MobileNumber = new PhoneNumber { Number = phoneNumber };
@@ -495,8 +494,8 @@ namespace Nokia.SpamFilter.UI.ViewModels
             TmpBlacklistItems.Add(new BlacklistItem { PhoneNumber = number });
             AddBlacklistToFile();
 
-            var b = BlacklistItems.FirstOrDefault(b2 => PhoneNumbersUtils.IsSameNumber(7, b2.PhoneNumber, number));
-            if (b == null)
+            var existingItem = BlacklistItems.FirstOrDefault(b => PhoneNumbersUtils.IsSameNumber(7, b.PhoneNumber, number));
+            if (existingItem == null)
             {
                 BlacklistItems.Add(new BlacklistItem { PhoneNumber = number });
             }
@@ -508,10 +507,10 @@ namespace Nokia.SpamFilter.UI.ViewModels
                 // Remove from whitelist
                 AppData.RpcClient.NotifyBlacklistWhitelistChanged(false, false, AppData.NormalizePhoneNumber(number)); // Remove from whitelist database
 
-                var w = WhitelistItems.FirstOrDefault(w2 => PhoneNumbersUtils.IsSameNumber(w2.PhoneNumber, number));
-                if (w != null)
+                var whitelistItem = WhitelistItems.FirstOrDefault(w => PhoneNumbersUtils.IsSameNumber(w.PhoneNumber, number));
+                if (whitelistItem != null)
                 {
-                    WhitelistItems.Remove(w);
+                    WhitelistItems.Remove(whitelistItem);
                 }
                 TmpWhitelistItems.Add(new WhitelistItem { PhoneNumber = number });
                 RemoveWhitelistFromFile();
@@ -522,21 +521,21 @@ namespace Nokia.SpamFilter.UI.ViewModels
         {
             if (BlacklistItems.Count != 0)
             {
-                BlacklistItem b;
+                BlacklistItem matchingItem;
                 // Several stored forms can match one number. Each pass removes one match, which
                 // ends the loop, and notifies the service with that entry's own stored number.
                 // Storage is updated once at the end with the whole batch.
                 while (true)
                 {
-                    b = BlacklistItems.FirstOrDefault(b2 => PhoneNumbersUtils.IsSameNumber(7, b2.PhoneNumber, number));
-                    if (b == null)
+                    matchingItem = BlacklistItems.FirstOrDefault(b => PhoneNumbersUtils.IsSameNumber(7, b.PhoneNumber, number));
+                    if (matchingItem == null)
                     {
                         break;
                     }
-                    TmpBlacklistItems.Add(b);
-                    BlacklistItems.Remove(b);
+                    TmpBlacklistItems.Add(matchingItem);
+                    BlacklistItems.Remove(matchingItem);
 
-                    AppData.RpcClient.NotifyBlacklistWhitelistChanged(true, false, PhoneNumbersUtils.RemovePhoneNumberSymbol(b.PhoneNumber));
+                    AppData.RpcClient.NotifyBlacklistWhitelistChanged(true, false, PhoneNumbersUtils.RemovePhoneNumberSymbol(matchingItem.PhoneNumber));
                 }
                 RemoveBlacklistFromFile();
             }
@@ -547,9 +546,8 @@ namespace Nokia.SpamFilter.UI.ViewModels
             // Rebuilds the list from scratch, newest message first, one row per sender.
             BlockedThreads.Clear();
             var phoneNumberList = new List<string>();
-            var rawData = RawBlockedMessages;
 
-            foreach (var message in rawData.OrderByDescending(m => { return m.DateTime; }))
+            foreach (var message in RawBlockedMessages.OrderByDescending(m => { return m.DateTime; }))
             {
                 var phoneNumber = message.PhoneNumber;
                 // Each new message is checked against the list by exact, case-sensitive match.
@@ -578,13 +576,13 @@ namespace Nokia.SpamFilter.UI.ViewModels
                 // number. The label, not the raw number, is what gets recorded for them.
                 if (message.Type == Call.PhoneNumberType.Private)
                 {
-                    phoneNumber = "private";
+                    phoneNumber = SpamFilterConstants.PrivateNumber;
                     blockedMessage.DisplayName = Resources.Resources.Common_Text_Private;
                     blockedMessage.MobileNumber = new PhoneNumber { Number = phoneNumber.Trim() };
                 }
                 else if (message.Type == Call.PhoneNumberType.Unknown)
                 {
-                    phoneNumber = "unknown";
+                    phoneNumber = SpamFilterConstants.UnknownNumber;
                     blockedMessage.DisplayName = Resources.Resources.Common_Text_Unknown;
                     blockedMessage.MobileNumber = new PhoneNumber { Number = phoneNumber.Trim() };
                 }
@@ -622,7 +620,7 @@ namespace Nokia.SpamFilter.UI.ViewModels
             {
                 // This mirrors the substitution in AddNewThreads: the placeholder stands for
                 // messages that have no number.
-                if (blockedMessage.MobileNumber.Number.Equals("00000000000"))
+                if (blockedMessage.MobileNumber.Number.Equals(SpamFilterConstants.EmptyPhoneNumber))
                 {
                     deletedMessageList = rawData.Where(m => String.IsNullOrEmpty(m.PhoneNumber)).ToList();
                 }

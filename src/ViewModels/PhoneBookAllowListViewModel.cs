@@ -47,16 +47,16 @@ namespace Nokia.SpamFilter.UI.ViewModels
                     AppData.StorageAccessor.AddAllowlist(allowListItems);
                     // The added-numbers list keeps the raw picker form, unlike the stored items;
                     // the service call strips them again.
-                    List<string> tempNumbers = new List<string>();
+                    List<string> addedNumbers = new List<string>();
                     for (int i = 0; i < numbers.Count; i++)
                     {
-                        tempNumbers.Add(numbers[i].PhoneNumber);
+                        addedNumbers.Add(numbers[i].PhoneNumber);
                     }
                     // This list is replaced, not appended to, on each add.
-                    AllowedListViewModel.AddedAllowedlistPhoneNumbers = tempNumbers;
+                    AllowedListViewModel.AddedAllowedlistPhoneNumbers = addedNumbers;
 
                     //RPC notify
-                    AppData.RpcClient.NotifyAllowlistChanged(true, AppData.BuildPhoneNumberString(PhoneNumbersUtils.RemovePhoneNumbersSymbol(tempNumbers)));
+                    AppData.RpcClient.NotifyAllowlistChanged(true, AppData.BuildPhoneNumberString(PhoneNumbersUtils.RemovePhoneNumbersSymbol(addedNumbers)));
                 }
             }
         }

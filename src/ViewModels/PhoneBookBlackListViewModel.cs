@@ -52,16 +52,16 @@ namespace Nokia.SpamFilter.UI.ViewModels
                 {
                     //Add blacklist
                     AppData.StorageAccessor.AddBlacklist(blackListItems);
-                    List<string> tempNumbers = new List<string>();
+                    List<string> addedNumbers = new List<string>();
                     for (int i = 0; i < numbers.Count; i++)
                     {
-                        tempNumbers.Add(numbers[i].PhoneNumber);
+                        addedNumbers.Add(numbers[i].PhoneNumber);
                     }
                     // Replaced, not appended to, on each add.
-                    BlacklistViewModel.AddedBlacklistPhoneNumbers = tempNumbers;
+                    BlacklistViewModel.AddedBlacklistPhoneNumbers = addedNumbers;
 
                     //RPC notify
-                    AppData.RpcClient.NotifyBlacklistWhitelistChanged(true, true, AppData.BuildPhoneNumberString(PhoneNumbersUtils.RemovePhoneNumbersSymbol(tempNumbers)));
+                    AppData.RpcClient.NotifyBlacklistWhitelistChanged(true, true, AppData.BuildPhoneNumberString(PhoneNumbersUtils.RemovePhoneNumbersSymbol(addedNumbers)));
 
                     //Remove whitelist
                     if (whitelistItems.Count() > 0)

@@ -191,7 +191,7 @@ namespace Nokia.SpamFilter.UI.ViewModels
         /// <summary>
         /// Declaration of event handler
         /// </summary>
-        public event PropertyChangedEventHandler PropertyChanged = (param0, param1) => {};
+        public event PropertyChangedEventHandler PropertyChanged = (sender, e) => {};
 
         /// <summary>
         /// Notify the view the property been changed
@@ -209,8 +209,8 @@ namespace Nokia.SpamFilter.UI.ViewModels
         private void NotifySettingsChanged()
         {
             // Save-related settings the storage accessor, for other page to use without read app settings from file again
-            string scheduleStartCtrString = AppSettings.ScheduleSection.ScheduleStartTime.Ticks.ToString();
-            string scheduleEndCtrString = AppSettings.ScheduleSection.ScheduleEndTime.Ticks.ToString();
+            string scheduleStartTicksString = AppSettings.ScheduleSection.ScheduleStartTime.Ticks.ToString();
+            string scheduleEndTicksString = AppSettings.ScheduleSection.ScheduleEndTime.Ticks.ToString();
             List<DataAccess.Setting.SettingItem> settingItems = new List<DataAccess.Setting.SettingItem>();
             List<object> settings = new List<object>();
             settingItems.Add(DataAccess.Setting.SettingItem.EnableAutoAllow);
@@ -220,9 +220,9 @@ namespace Nokia.SpamFilter.UI.ViewModels
             settingItems.Add(DataAccess.Setting.SettingItem.EnableScheduleRecurrence);
             settings.Add(AppSettings.ScheduleSection.EnableScheduleRecurrence);
             settingItems.Add(DataAccess.Setting.SettingItem.ScheduleStartTime);
-            settings.Add(scheduleStartCtrString);
+            settings.Add(scheduleStartTicksString);
             settingItems.Add(DataAccess.Setting.SettingItem.ScheduleEndTime);
-            settings.Add(scheduleEndCtrString);
+            settings.Add(scheduleEndTicksString);
             // The two lists are parallel. settingItems[i] is stored with settings[i], so additions
             // must stay paired and in the same order.
             AppData.StorageAccessor.SetAllSettings(settingItems, settings);
@@ -241,7 +241,7 @@ namespace Nokia.SpamFilter.UI.ViewModels
                     AppSettings.ScheduleSection.EnableAllowList,
                     AppSettings.ScheduleSection.EnableSchedule,
                     AppSettings.ScheduleSection.EnableScheduleRecurrence,
-                    scheduleStartCtrString + ";" + scheduleEndCtrString);
+                    scheduleStartTicksString + ";" + scheduleEndTicksString);
             }
         }
 

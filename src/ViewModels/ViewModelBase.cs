@@ -146,18 +146,18 @@ namespace Nokia.SpamFilter.UI.ViewModels
         {
             int index = 0;
             this.AllowListSelectAllList = new List<NumbersListINfo>();
-            foreach (Contact allContact in AppData.PhoneBookContacts)
+            foreach (Contact contact in AppData.PhoneBookContacts)
             {
-                var contactInfo = new ContactInfo() { FirstName = allContact.DisplayName, Id = index.ToString() };
+                var contactInfo = new ContactInfo() { FirstName = contact.DisplayName, Id = index.ToString() };
                 contactInfo.PhoneNumber = new List<string>();
-                foreach (PhoneNumber numberItem in allContact.PhoneNumbers)
+                foreach (PhoneNumber numberItem in contact.PhoneNumbers)
                 {
                     // Numbers of three characters or fewer are skipped. Length counts formatting
                     // characters, so "1234" is kept and "123" is not.
                     if (numberItem.Number.Length > 3)
                     {
                         contactInfo.PhoneNumber.Add(numberItem.Number);
-                        NumbersListINfo numberList = new NumbersListINfo(){ PhoneNumber = numberItem.Number, Id = index.ToString()};
+                        NumbersListINfo numberInfo = new NumbersListINfo(){ PhoneNumber = numberItem.Number, Id = index.ToString()};
                         // The duplicate check runs before the Add below, so only the first
                         // occurrence of a number is counted. It compares exact strings, so "123
                         // 4567" and "1234567" are counted twice.
@@ -165,12 +165,12 @@ namespace Nokia.SpamFilter.UI.ViewModels
                         {
                             AllContactListCount++;
                         }
-                        AllowListSelectAllList.Add(numberList);
+                        AllowListSelectAllList.Add(numberInfo);
                         if (AppData.PhoneBookContacts.Count == 1)
                         {
                             // Inside this branch, a count of 1 means PhoneNumbers[0] is the number
                             // just kept.
-                            if (allContact.PhoneNumbers.Count == 1 && this.IsNumberInBlacklist(allContact.PhoneNumbers[0].Number))
+                            if (contact.PhoneNumbers.Count == 1 && this.IsNumberInBlacklist(contact.PhoneNumbers[0].Number))
                             {
                                 this.IsContactNumbaerInBlacklist = true;
                             }

@@ -114,9 +114,8 @@ namespace Nokia.SpamFilter.UI.ViewModels
                 // Requires Application.Current to be App. Any other type makes the cast null and
                 // this line throws.
                 var rootFrame = (Application.Current as App).RootFrame;
-                var element = (FrameworkElement)rootFrame;
                 // Read on every get, so it follows the root frame's current direction.
-                return element.FlowDirection;
+                return rootFrame.FlowDirection;
             }
         }
     }
