@@ -81,8 +81,7 @@ namespace Nokia.SpamFilter.UI
             get
             {
                 bool isSucceed = RpcClient.PrepareToReadBlockedMessage();
-                IList<Message> msgList = StorageAccessor.GetAllBlockedMessages();
-                return msgList;
+                return StorageAccessor.GetAllBlockedMessages();
             }
         }
 
@@ -94,7 +93,7 @@ namespace Nokia.SpamFilter.UI
         {
             {
                 RpcClient.PrepareToReadBlockedCall();
-                IList<Call> val = StorageAccessor.GetAllBlockedCalls();
+                IList<Call> blockedCalls = StorageAccessor.GetAllBlockedCalls();
 
                 bool hasBlockedMsgCountIncreased = RpcClient.PrepareToReadBlockedMessage();
                 IList<Message> blockedMessage = StorageAccessor.GetAllBlockedMessages();
@@ -110,8 +109,7 @@ namespace Nokia.SpamFilter.UI
             get
             {
                 bool hasBlockedCallCountIncreased = RpcClient.PrepareToReadBlockedCall();
-                IList<Call> val = StorageAccessor.GetAllBlockedCalls();
-                return val;
+                return StorageAccessor.GetAllBlockedCalls();
             }
         }
 
@@ -251,9 +249,9 @@ namespace Nokia.SpamFilter.UI
         {
             try
             {
-                string str = RpcClient.GetRegionInfo(number) + " " + RpcClient.GetOperatorName(number);
-                str = str.Trim();
-                return string.IsNullOrEmpty(str) ? Nokia.SpamFilter.UI.Resources.Resources.Common_Text_No_Result : str;
+                string location = RpcClient.GetRegionInfo(number) + " " + RpcClient.GetOperatorName(number);
+                location = location.Trim();
+                return string.IsNullOrEmpty(location) ? Nokia.SpamFilter.UI.Resources.Resources.Common_Text_No_Result : location;
             }
             catch
             {
@@ -465,20 +463,20 @@ namespace Nokia.SpamFilter.UI
         /// Compares the navigation URI's original string exactly, so the constants must match the
         /// URI each tile was created with.
         /// </summary>
-        public static bool LiveTileExists(string Uri)
+        public static bool LiveTileExists(string uri)
         {
-            bool ret = false;
+            bool exists = false;
             var tiles = ShellTile.ActiveTiles;
             foreach (var t in tiles)
             {
                 var tileUri = t.NavigationUri;
-                if (tileUri.OriginalString.Equals(Uri))
+                if (tileUri.OriginalString.Equals(uri))
                 {
-                    ret = true;
+                    exists = true;
                     break;
                 }
             }
-            return ret;
+            return exists;
         }
 
         /// <summary>
@@ -638,12 +636,11 @@ namespace Nokia.SpamFilter.UI
         public static RpcInterfaceVersion GetRpcInterfaceVersion()
         {
             VersionInfo ver = RpcClient.GetRpcInterfaceVersionEx();
-            RpcInterfaceVersion rtVersion = new RpcInterfaceVersion()
+            return new RpcInterfaceVersion()
             {
                 Major = ver.Major,
                 Minor = ver.Minor
             };
-            return rtVersion;
         }
 
         /// <summary>

@@ -1,4 +1,4 @@
-// Files of the first commit import these namespaces (AppData, BasePhoneApplicationPage,
+// Some files import these namespaces (AppData, BasePhoneApplicationPage,
 // BlockedMessagesInTheadViewModel, PhoneBookPage) but use nothing from them; a namespace exists only
 // while it holds a type, so each keeps an empty one.
 namespace Nokia.SpamFilter.Common

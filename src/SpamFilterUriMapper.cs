@@ -33,11 +33,11 @@ namespace Nokia.SpamFilter.UI
             // Unknown launches open the main page, as a tap on the app tile would.
             if (launchUri.StartsWith(SpamFilterConstants.BlockedCallExternalUri, StringComparison.OrdinalIgnoreCase))
             {
-                return new Uri("/Views/BlockedCallsPage.xaml", UriKind.Relative);
+                return new Uri(Views.ViewPaths.BlockedCallsPagePath, UriKind.Relative);
             }
             if (launchUri.StartsWith(SpamFilterConstants.BlockedMessageExternalUri, StringComparison.OrdinalIgnoreCase))
             {
-                return new Uri("/Views/BlockedThreadsPage.xaml", UriKind.Relative);
+                return new Uri(Views.ViewPaths.BlockedThreadsPagePath, UriKind.Relative);
             }
             return new Uri(AppData.LiveTileUri, UriKind.Relative);
         }

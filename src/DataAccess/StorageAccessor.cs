@@ -342,8 +342,8 @@ namespace Nokia.SpamFilter.DataAccess
 
         private static void RemoveNumbers(string file, IEnumerable<string> numbers)
         {
-            var list = numbers.ToList();
-            WriteRows(file, ReadRows(file).Where(r => !list.Any(n => PhoneNumbersUtils.IsSameNumber(r[0], n))).ToList());
+            var toRemove = numbers.ToList();
+            WriteRows(file, ReadRows(file).Where(r => !toRemove.Any(n => PhoneNumbersUtils.IsSameNumber(r[0], n))).ToList());
         }
 
         private static int NextId(List<string[]> rows)

@@ -35,8 +35,8 @@ namespace Nokia.SpamFilter.UI.Models
                     new DataContractSerializer(typeof(T));
                 ser.WriteObject(ms, source);
 
-                byte[] json = ms.ToArray();
-                return new UTF8Encoding().GetString(json, 0, json.Length);
+                byte[] serializedBytes = ms.ToArray();
+                return new UTF8Encoding().GetString(serializedBytes, 0, serializedBytes.Length);
             }
             catch
             {

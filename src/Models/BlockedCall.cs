@@ -89,7 +89,7 @@ namespace Nokia.SpamFilter.UI.Models
             {
                 // Calls from "private" or "unknown" numbers cannot be acted on and are drawn at
                 // half opacity.
-                if ((this.MobileNumber.Number.Equals("private", StringComparison.OrdinalIgnoreCase) ? true : this.MobileNumber.Number.Equals("unknown", StringComparison.OrdinalIgnoreCase)))
+                if ((this.MobileNumber.Number.Equals(SpamFilterConstants.PrivateNumber, StringComparison.OrdinalIgnoreCase) ? true : this.MobileNumber.Number.Equals(SpamFilterConstants.UnknownNumber, StringComparison.OrdinalIgnoreCase)))
                 {
                     return false;
                 }
@@ -108,7 +108,7 @@ namespace Nokia.SpamFilter.UI.Models
         {
             return new BlacklistItem()
             {
-                PhoneNumber = (string.Equals(this.MobileNumber.Number, "00000000000") ? string.Empty : this.MobileNumber.Number)
+                PhoneNumber = (string.Equals(this.MobileNumber.Number, SpamFilterConstants.EmptyPhoneNumber) ? string.Empty : this.MobileNumber.Number)
             };
         }
 

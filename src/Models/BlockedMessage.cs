@@ -76,8 +76,8 @@ namespace Nokia.SpamFilter.UI.Models
         {
             get
             {
-                if (MobileNumber.Number.Equals("private", StringComparison.InvariantCultureIgnoreCase) ||
-                    MobileNumber.Number.Equals("unknown", StringComparison.InvariantCultureIgnoreCase))
+                if (MobileNumber.Number.Equals(SpamFilterConstants.PrivateNumber, StringComparison.InvariantCultureIgnoreCase) ||
+                    MobileNumber.Number.Equals(SpamFilterConstants.UnknownNumber, StringComparison.InvariantCultureIgnoreCase))
                     return false;
                 return true;
             }
@@ -126,7 +126,7 @@ namespace Nokia.SpamFilter.UI.Models
         {
             return new WhitelistItem()
             {
-                PhoneNumber = string.Equals(this.MobileNumber.Number, "00000000000") ? string.Empty : this.MobileNumber.Number
+                PhoneNumber = string.Equals(this.MobileNumber.Number, SpamFilterConstants.EmptyPhoneNumber) ? string.Empty : this.MobileNumber.Number
             };
         }
 

@@ -64,8 +64,7 @@ namespace Nokia.SpamFilter.UI.Models
             Contact phoneBookPeople2 = (Contact)obj2;
 
 
-            int result = phoneBookPeople1.DisplayName.CompareTo(phoneBookPeople2.DisplayName);
-            return result;
+            return phoneBookPeople1.DisplayName.CompareTo(phoneBookPeople2.DisplayName);
         }
     }
 }

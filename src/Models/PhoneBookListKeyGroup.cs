@@ -38,16 +38,16 @@ namespace Nokia.SpamFilter.UI.Models
         /// <returns>Items source for LongListSelector</returns>
         private static List<PhoneBookListKeyGroup<T>> CreateGroups(SortedLocaleGrouping slg)
         {
-            List<PhoneBookListKeyGroup<T>> list = new List<PhoneBookListKeyGroup<T>>();
+            List<PhoneBookListKeyGroup<T>> groups = new List<PhoneBookListKeyGroup<T>>();
 
             // One group per display name, in the grouping's order, so empty letters still appear
             // as groups.
             foreach (string key in slg.GroupDisplayNames)
             {
-                list.Add(new PhoneBookListKeyGroup<T>(key));
+                groups.Add(new PhoneBookListKeyGroup<T>(key));
             }
 
-            return list;
+            return groups;
         }
 
         /// <summary>
@@ -63,7 +63,7 @@ namespace Nokia.SpamFilter.UI.Models
         {
             // Group letters and their order come from the culture, not from the items.
             SortedLocaleGrouping slg = new SortedLocaleGrouping(ci);
-            List<PhoneBookListKeyGroup<T>> list = CreateGroups(slg);
+            List<PhoneBookListKeyGroup<T>> groups = CreateGroups(slg);
 
             foreach (T item in items)
             {
@@ -72,15 +72,15 @@ namespace Nokia.SpamFilter.UI.Models
                 // sees it.
                 index = slg.GetGroupIndex(getKey(item));
                 // Items whose index is out of range are dropped silently and appear in no group.
-                if ((index >= 0) && (index < list.Count))
+                if ((index >= 0) && (index < groups.Count))
                 {
-                    list[index].Add(item);
+                    groups[index].Add(item);
                 }
             }
 
             if (sort)
             {
-                foreach (PhoneBookListKeyGroup<T> group in list)
+                foreach (PhoneBookListKeyGroup<T> group in groups)
                 {
                     // Sorting uses the culture's comparison rules, so accented names sort as that
                     // locale expects; a key delegate that returns null reaches this comparison
@@ -89,7 +89,7 @@ namespace Nokia.SpamFilter.UI.Models
                 }
             }
 
-            return list;
+            return groups;
         }
     }
 }

@@ -20,7 +20,7 @@ namespace Nokia.SpamFilter.UI.Models
         {
             return new BlacklistItem()
             {
-                PhoneNumber = string.Equals(this.Number, "00000000000") ? string.Empty : this.Number
+                PhoneNumber = string.Equals(this.Number, SpamFilterConstants.EmptyPhoneNumber) ? string.Empty : this.Number
             };
         }
 
@@ -28,7 +28,7 @@ namespace Nokia.SpamFilter.UI.Models
         {
             return new AllowListItem()
             {
-                PhoneNumber = string.Equals(this.Number, "00000000000") ? string.Empty : this.Number
+                PhoneNumber = string.Equals(this.Number, SpamFilterConstants.EmptyPhoneNumber) ? string.Empty : this.Number
             };
         }
 
@@ -36,7 +36,7 @@ namespace Nokia.SpamFilter.UI.Models
         {
             return new WhitelistItem()
             {
-                PhoneNumber = string.Equals(this.Number, "00000000000") ? string.Empty : this.Number
+                PhoneNumber = string.Equals(this.Number, SpamFilterConstants.EmptyPhoneNumber) ? string.Empty : this.Number
             };
         }
     }

@@ -26,7 +26,7 @@ namespace Nokia.SpamFilter.UI.Models
             EnableScheduleRecurrence = false;
             DateTime now = DateTime.Now;
             ScheduleStartTime = new DateTime(now.Year, now.Month, now.Day, DefaultStartHour, 0, 0);
-            ScheduleEndTime = new DateTime(now.Year, now.Month, now.Day, DefaultEndtHour, 0, 0);
+            ScheduleEndTime = new DateTime(now.Year, now.Month, now.Day, DefaultEndHour, 0, 0);
         }
 
         public bool EnableAllowList
@@ -94,7 +94,7 @@ namespace Nokia.SpamFilter.UI.Models
         /// set when the constructor reads them.
         /// </summary>
         private readonly int DefaultStartHour = 22;
-        private readonly int DefaultEndtHour = 7;
+        private readonly int DefaultEndHour = 7;
 
         /// <summary>
         /// Moves the stored hour and minute onto today, dropping seconds. It then shifts days so
