@@ -138,10 +138,10 @@ namespace PhoneHost
                 case "menu":
                 {
                     var bar = Phone.Page == null ? null : Phone.Page.ApplicationBar;
-                    var list = bar == null || !bar.IsVisible ? null : verb == "appbar" ? bar.Buttons : bar.MenuItems;
+                    var entries = bar == null || !bar.IsVisible ? null : verb == "appbar" ? bar.Buttons : bar.MenuItems;
                     int n;
-                    if (list == null || !int.TryParse(arg, out n) || n < 0 || n >= list.Count) return "no " + verb + " " + arg;
-                    Phone.Click(list[n]);
+                    if (entries == null || !int.TryParse(arg, out n) || n < 0 || n >= entries.Count) return "no " + verb + " " + arg;
+                    Phone.Click(entries[n]);
                     return null;
                 }
                 case "item":
@@ -346,13 +346,13 @@ namespace PhoneHost
             }
             else
             {
-                bool list = d is ItemsControl || d is LongListSelector;
+                bool isList = d is ItemsControl || d is LongListSelector;
                 var children = Children(d);
                 for (int i = 0; i < children.Count; i++)
                 {
                     int from = into.Count;
-                    Walk(children[i], list ? indent + "  " : indent, into, owner, print);
-                    if (!list) continue;
+                    Walk(children[i], isList ? indent + "  " : indent, into, owner, print);
+                    if (!isList) continue;
                     var first = into.Skip(from).FirstOrDefault(x => x.Line != null);
                     if (first != null) first.Line = indent + "  #" + i + " " + first.Line.Substring(indent.Length + 2);
                 }

@@ -23,7 +23,7 @@ namespace SpamFilter.Tests
                 Assert.Contains("ToggleSwitchPrivate On: on", phone.Run("check ToggleSwitchPrivate"));
                 Assert.Contains("Private=True", phone.Read("service/settings.txt"));
                 phone.Run("back");
-                Assert.Equal(true, AppData.StorageAccessor.GetAllSettings()[Setting.SettingsKeyStr[4]]);
+                Assert.Equal(true, AppData.StorageAccessor.GetAllSettings()[Setting.SettingsKeyStr[(int)Setting.SettingItem.Private]]);
 
                 // Opened again, the stored on stays on without a reminder.
                 var again = phone.Run("tap ButtonAdvanced");
@@ -121,7 +121,7 @@ namespace SpamFilter.Tests
 
                 phone.Run("check ToggleSwitchPrivate");
                 Assert.Contains("the app is closed", phone.Run("back"));
-                Assert.Equal(true, AppData.StorageAccessor.GetAllSettings()[Setting.SettingsKeyStr[4]]);
+                Assert.Equal(true, AppData.StorageAccessor.GetAllSettings()[Setting.SettingsKeyStr[(int)Setting.SettingItem.Private]]);
             }
         }
 

@@ -235,12 +235,12 @@ namespace Nokia.SpamFilter.RpcClientPrt
         /// <summary>The allow list is on, and the schedule (if on) holds the time: a window, or times of day when recurring.</summary>
         private static bool AllowlistActive(DateTime time)
         {
-            var s = ReadValues(Schedule);
-            if (!Flag(s, "allowList")) return false;
-            if (!Flag(s, "schedule")) return true;
-            var start = new DateTime(long.Parse(s["start"]));
-            var end = new DateTime(long.Parse(s["end"]));
-            if (!Flag(s, "recurrence")) return start <= time && time < end;
+            var schedule = ReadValues(Schedule);
+            if (!Flag(schedule, "allowList")) return false;
+            if (!Flag(schedule, "schedule")) return true;
+            var start = new DateTime(long.Parse(schedule["start"]));
+            var end = new DateTime(long.Parse(schedule["end"]));
+            if (!Flag(schedule, "recurrence")) return start <= time && time < end;
             var t = time.TimeOfDay;
             return start.TimeOfDay <= end.TimeOfDay
                 ? start.TimeOfDay <= t && t < end.TimeOfDay
@@ -326,11 +326,11 @@ namespace Nokia.SpamFilter.RpcClientPrt
             Func<string, string, bool> same = file == Blacklist
                 ? (a, b) => PhoneNumbersUtils.IsSameNumber(7, a, b)
                 : (Func<string, string, bool>)PhoneNumbersUtils.IsSameNumber;
-            var list = ReadList(file).ToList();
-            if (isAdd) list.AddRange(given.Where(n => !list.Any(o => same(o, n))).Distinct());
-            else list.RemoveAll(o => given.Any(n => same(o, n)));
+            var entries = ReadList(file).ToList();
+            if (isAdd) entries.AddRange(given.Where(n => !entries.Any(o => same(o, n))).Distinct());
+            else entries.RemoveAll(o => given.Any(n => same(o, n)));
             Directory.CreateDirectory(Device.PathOf("service"));
-            File.WriteAllLines(Device.PathOf(file), list);
+            File.WriteAllLines(Device.PathOf(file), entries);
             return true;
         }
 
@@ -359,8 +359,8 @@ namespace Nokia.SpamFilter.RpcClientPrt
         private static bool Flag(Dictionary<string, string> values, string key)
         {
             string value;
-            bool flag;
-            return values.TryGetValue(key, out value) && bool.TryParse(value, out flag) && flag;
+            bool enabled;
+            return values.TryGetValue(key, out value) && bool.TryParse(value, out enabled) && enabled;
         }
 
         /// <summary>
