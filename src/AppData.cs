@@ -442,7 +442,7 @@ namespace Nokia.SpamFilter.UI
 
         #region Live Tile
 
-        public static bool IsAnyLiveTileCreate()
+        public static bool IsAnyLiveTileCreated()
         {
             if (LiveTileExists(AppData.LiveTileUri))
             {

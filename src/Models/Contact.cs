@@ -58,10 +58,10 @@ namespace Nokia.SpamFilter.UI.Models
         /// Both arguments are cast, so anything but a Contact throws. string.CompareTo compares by
         /// the current culture.
         /// </summary>
-        public static int CompareByDisplayName(object obj1, object obj2)
+        public static int CompareByDisplayName(object first, object second)
         {
-            Contact phoneBookPeople1 = (Contact)obj1;
-            Contact phoneBookPeople2 = (Contact)obj2;
+            Contact phoneBookPeople1 = (Contact)first;
+            Contact phoneBookPeople2 = (Contact)second;
 
 
             return phoneBookPeople1.DisplayName.CompareTo(phoneBookPeople2.DisplayName);

@@ -251,7 +251,7 @@ namespace Nokia.SpamFilter.UI.ViewModels
             return (BlacklistItems != null) ? BlacklistItems.Any(b => PhoneNumbersUtils.IsSameNumber(7, b.PhoneNumber, number)) : false;
         }
 
-        public void DeletedCallFromFile()
+        public void DeleteCallFromFile()
         {
             // Deletions are batched in DeletedCalls and cleared after writing so the same calls
             // are not sent twice.

@@ -41,7 +41,7 @@ namespace Nokia.SpamFilter.UI.ViewModels
         /// Reads both lists through AppData, so the service prepares them first; a missing list
         /// counts as none.
         /// </summary>
-        public void ReadCountStutas()
+        public void ReadCountStatus()
         {
             IList<Call> calls = AppData.RawBlockedCalls;
             IList<Message> messages = AppData.RawBlockedMessages;

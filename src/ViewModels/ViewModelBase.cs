@@ -22,7 +22,7 @@ namespace Nokia.SpamFilter.UI.ViewModels
         /// <summary>
         /// Set only by GetContact, and only when the address book holds exactly one contact.
         /// </summary>
-        public bool IsContactNumbaerInBlacklist = false;
+        public bool IsContactNumberInBlacklist = false;
 
         public List<NumbersListINfo> AllowListSelectAllList = new List<NumbersListINfo>();
 
@@ -172,11 +172,11 @@ namespace Nokia.SpamFilter.UI.ViewModels
                             // just kept.
                             if (contact.PhoneNumbers.Count == 1 && this.IsNumberInBlacklist(contact.PhoneNumbers[0].Number))
                             {
-                                this.IsContactNumbaerInBlacklist = true;
+                                this.IsContactNumberInBlacklist = true;
                             }
                             else
                             {
-                                this.IsContactNumbaerInBlacklist = false;
+                                this.IsContactNumberInBlacklist = false;
                             }
                         }
                     }

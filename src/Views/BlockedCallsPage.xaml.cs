@@ -151,7 +151,7 @@ namespace Nokia.SpamFilter.UI.Views
             //add and delete from the file
             this.ViewModel.RemoveBlacklistFromFile();
             this.ViewModel.AddBlacklistToFile();
-            this.ViewModel.DeletedCallFromFile();
+            this.ViewModel.DeleteCallFromFile();
 
             // Dropping the cached blacklist makes the next visit read it again from storage
             // instead of using stale items.

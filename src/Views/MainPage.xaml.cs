@@ -210,7 +210,7 @@ namespace Nokia.SpamFilter.UI.Views
                 //Live Tile Checkbox has checked or not
                 ReadCheckBoxStatus();
 
-                ViewModel.ReadCountStutas();
+                ViewModel.ReadCountStatus();
                 //Set ToggleSwitch IsEnable property
                 ToggleSwitchBlacklistFilter.IsEnabled = true;
                 ToggleSwitchKeywordsFilter.IsEnabled = true;
@@ -271,7 +271,7 @@ namespace Nokia.SpamFilter.UI.Views
             ReadCheckBoxStatus();
             if (_checkBoxHasBeenChecked == false)
             {
-                AppData.IsAnyLiveTileCreate();
+                AppData.IsAnyLiveTileCreated();
             }
         }
 

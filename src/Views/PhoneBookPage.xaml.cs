@@ -421,7 +421,7 @@ namespace Nokia.SpamFilter.UI.Views
             //if checkbox number is 0,addButton.IsEnabled=false,this click will not happened.No need to judge null.
             if (ViewModel.CheckBoxCount == ViewModel.Source.Count && isSomeNumberInBlacklist)
             {
-                if (ViewModel.IsContactNumbaerInBlacklist)
+                if (ViewModel.IsContactNumberInBlacklist)
                 {
                     ContactAlreadyInBOrAListMessageBox();
                     return;

@@ -95,7 +95,7 @@ namespace SpamFilter.Tests
             });
 
             var viewModel = new MainPageViewModel();
-            viewModel.ReadCountStutas();
+            viewModel.ReadCountStatus();
 
             Assert.Equal(string.Format(Res.MainPage_BlockedCallCount_Singular_Text, 1), viewModel.BlockedCallCountText);
             Assert.Equal(string.Format(Res.MainPage_BlockedSmsCount_Text, 2), viewModel.BlockedSmsCountText);
