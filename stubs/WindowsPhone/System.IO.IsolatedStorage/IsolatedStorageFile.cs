@@ -28,12 +28,6 @@ namespace System.IO.IsolatedStorage
 
         public Stream CreateFile(string path) { return OpenFile(path, FileMode.Create, FileAccess.ReadWrite); }
 
-        /// <summary>Removes the store and all that it holds.</summary>
-        public void Remove()
-        {
-            if (Directory.Exists(_root)) Directory.Delete(_root, true);
-        }
-
         public void Dispose() { }
     }
 }
